@@ -1,0 +1,5 @@
+public enum FirebaseQueryStatus
+{
+    Completed,
+    Faulted
+}

@@ -1,0 +1,35 @@
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): topic subscriptions are only recorded
+// (FirebaseMessaging.subscribedTopics) and logged; no push service runs here, so no message arrives.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Firebase.Messaging
+{
+    public class FirebaseMessage
+    {
+        public string From;
+    }
+
+    public class MessageReceivedEventArgs : EventArgs
+    {
+        public FirebaseMessage Message;
+    }
+
+    public static class FirebaseMessaging
+    {
+        public static List<string> subscribedTopics = new List<string>();
+
+#pragma warning disable 67
+        public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
+#pragma warning restore 67
+
+        public static Task SubscribeAsync(string topic)
+        {
+            Debug.Log("Firebase messaging stand-in: subscribed to " + topic);
+            subscribedTopics.Add(topic);
+            return Task.CompletedTask;
+        }
+    }
+}
