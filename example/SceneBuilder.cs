@@ -105,9 +105,9 @@ public static class SceneBuilder
         d1b.buttonChoice1 = (Button)Make(typeof(Button), d1b.gameObject, "buttonChoice1");
         d1b.buttonChoice2 = (Button)Make(typeof(Button), d1b.gameObject, "buttonChoice2");
         d1b.buttonChoice3 = (Button)Make(typeof(Button), d1b.gameObject, "buttonChoice3");
-        d1b.textChoice1 = d1b.buttonChoice1.GetComponentInChildren<Text>();
-        d1b.textChoice2 = d1b.buttonChoice2.GetComponentInChildren<Text>();
-        d1b.textChoice3 = d1b.buttonChoice3.GetComponentInChildren<Text>();
+        d1b.textChoice1 = d1b.buttonChoice1.GetComponentInChildren<Text>(true);
+        d1b.textChoice2 = d1b.buttonChoice2.GetComponentInChildren<Text>(true);
+        d1b.textChoice3 = d1b.buttonChoice3.GetComponentInChildren<Text>(true);
 
         foreach (var script in scripts.Values) Fill(script);
         var d1a = (ScreenD1aScript)scripts["screenD1a"];
@@ -130,7 +130,7 @@ public static class SceneBuilder
     }
 
     /// <summary>
-    /// The prefabs the scripts load: inactive objects outside the scene, with their scripts and children.
+    /// The prefabs the scripts load: assets outside the scene (Resources.Register), with their scripts and children.
     /// </summary>
     static void RegisterPrefabs()
     {

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 public static class Start
 {
-    const float SETTLE_SECONDS = 1f; // game time run after each command, so responses and closing animations finish
-    const string USAGE = "commands: tap <Script> <Method> [args...] | click <name or label> | type <InputField> <text...> | back | drag <dx> | wait <seconds> | print | quit";
+    const float SETTLE_SECONDS = 1.5f; // game time run after each command, so responses and closing animations finish
+    const string USAGE = "commands: tap <Script> <Method> [args...] | click <name or label>[#n] | type <InputField> <text...> | back | drag <dx> | wait <seconds> | print | quit";
     static int shownUrls;
 
     public static void Main()
@@ -112,9 +112,9 @@ public static class Start
         var script = Active<MonoBehaviour>().FirstOrDefault(s => s.GetType().Name == scriptName);
         if (script == null) { w.WriteLine("no active " + scriptName); return; }
         var method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && args.Length <= m.GetParameters().Length)
-            .OrderBy(m => m.GetParameters().Length != args.Length).FirstOrDefault();
-        if (method == null) { w.WriteLine("no method " + scriptName + "." + methodName + " taking " + args.Length + " argument(s)"); return; }
+            .Where(m => m.Name == methodName && args.Length <= m.GetParameters().Length)
+            .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
+        if (method == null) { w.WriteLine("no method " + scriptName + "." + methodName + " for " + args.Length + " argument(s)"); return; }
         var parameters = method.GetParameters();
         var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : (p.IsOptional ? p.DefaultValue : null)).ToArray();
         method.Invoke(script, values);
@@ -138,13 +138,17 @@ public static class Start
     }
 
     /// <summary>
-    /// The topmost active, interactable button with that object name (with or without "(Clone)") or label.
+    /// The topmost active, interactable button with that object name (with or without "(Clone)") or label; "name#2" picks the
+    /// second of them in hierarchy order.
     /// </summary>
     static void Click(TextWriter w, string nameOrLabel)
     {
-        var button = Active<Button>().LastOrDefault(b => b.interactable &&
-            (b.name == nameOrLabel || b.name == nameOrLabel + "(Clone)" || Label(b) == nameOrLabel));
-        if (button == null) { w.WriteLine("no active button " + nameOrLabel); return; }
+        int hash = nameOrLabel.LastIndexOf('#'), n = 0;
+        if (hash > 0 && int.TryParse(nameOrLabel.Substring(hash + 1), out n)) nameOrLabel = nameOrLabel.Substring(0, hash);
+        var buttons = Active<Button>().Where(b => b.interactable &&
+            (b.name.Replace("(Clone)", "") == nameOrLabel || b.name == nameOrLabel || Label(b) == nameOrLabel)).ToList();
+        var button = n > 0 ? buttons.ElementAtOrDefault(n - 1) : buttons.LastOrDefault();
+        if (button == null) { w.WriteLine("no active button " + nameOrLabel + (n > 0 ? "#" + n : "")); return; }
         button.onClick.Invoke();
     }
 
@@ -179,23 +183,26 @@ public static class Start
             var screen = SceneBuilder.canvas.transform.GetChild(i);
             if (!screen.gameObject.activeSelf) continue;
             w.WriteLine("[" + screen.name + "]");
-            PrintTree(w, screen, "  ", null);
+            PrintTree(w, screen, "  ", null, new List<Transform>());
         }
     }
 
     /// <summary>
     /// One line per active object that shows something; a button's label is part of the button's line.
     /// </summary>
-    static void PrintTree(TextWriter w, Transform parent, string indent, Text label)
+    static void PrintTree(TextWriter w, Transform parent, string indent, Text label, List<Transform> skip)
     {
         for (int i = 0; i < parent.childCount; i++)
         {
             var t = parent.GetChild(i);
-            if (!t.gameObject.activeSelf || (label != null && t == label.transform)) continue;
+            if (!t.gameObject.activeSelf || (label != null && t == label.transform) || skip.Contains(t)) continue;
             string line = Describe(t);
-            if (line != null) w.WriteLine(indent + t.name + ": " + line);
             var button = t.GetComponent<Button>();
-            PrintTree(w, t, line == null ? indent : indent + "  ", button != null ? button.GetComponentInChildren<Text>() : label);
+            // A button's plain image children (a lock, a mark) are named on its line.
+            var marks = button == null ? new List<Transform>() : Enumerable.Range(0, t.childCount).Select(t.GetChild)
+                .Where(c => c.gameObject.activeSelf && c.childCount == 0 && c.GetComponent<Image>() != null && c.GetComponent<Button>() == null).ToList();
+            if (line != null) w.WriteLine(indent + t.name + ": " + line + string.Concat(marks.Select(c => " +" + c.name)));
+            PrintTree(w, t, line == null ? indent : indent + "  ", button != null ? button.GetComponentInChildren<Text>() : label, marks);
         }
     }
 

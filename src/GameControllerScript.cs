@@ -379,6 +379,7 @@ public class GameControllerScript : MonoBehaviour
 
         // Render in background
         ActiveInitScreen();
+        RenderB1BackgroundImages(null);
 
         SoundResource.LoadSoundResources();
         Timer.Schedule(this, this.delayTime, delegate ()

@@ -17,6 +17,7 @@ public class ScreenD1bScript : ScreenBaseScript
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
+            OnBack();
         }
     }
 
