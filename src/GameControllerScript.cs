@@ -214,6 +214,7 @@ public class GameControllerScript : MonoBehaviour
         }
         else
         {
+            RenderB1BackgroundImages(null);
             CheckIsSynchronizedOnOtherDeviceOrFirstOpen();
 
             ResetHeartWithTimeFromServer();
@@ -379,7 +380,6 @@ public class GameControllerScript : MonoBehaviour
 
         // Render in background
         ActiveInitScreen();
-        RenderB1BackgroundImages(null);
 
         SoundResource.LoadSoundResources();
         Timer.Schedule(this, this.delayTime, delegate ()

@@ -44,9 +44,9 @@ public class HeartContainerScript : MonoBehaviour
     public void RenderHearts(int heart, int heartLeft) { 
         int lastIndex = 0;
 
-        // More hearts than slots caps at all full and drops the partial heart, so lastIndex never
-        // goes past the list.
-        if (heart > heartImages.Count) {
+        // As many hearts as slots, or more, caps at all full and drops the partial heart, so
+        // lastIndex never goes past the list.
+        if (heart >= heartImages.Count) {
             heart = heartImages.Count;
             heartLeft = 0;
         }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>
@@ -19,7 +21,6 @@ public class ScreenD1aScript : ScreenBaseScript
     public Button backButton;
 
     private Story story;
-    private List<Line> lines;
     private int index;
     private bool isPlayingEffect;
 
@@ -34,9 +35,12 @@ public class ScreenD1aScript : ScreenBaseScript
         RenderUIOnIPX();
     }
 
+    /// <summary>
+    /// While D1b is open the back key closes D1b only.
+    /// </summary>
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && !GameControllerScript.instance.screenD1b.activeSelf)
         {
             OnBack();
         }
@@ -49,39 +53,32 @@ public class ScreenD1aScript : ScreenBaseScript
     {
         base.Show();
         this.story = story;
-        this.lines = story.lines != null ? story.lines : new List<Line>();
-        this.index = -1;
-        this.isPlayingEffect = false;
-
+        index = -1;
+        isPlayingEffect = false;
         foreach (string fileName in GameState.instance.storyResourceUpdatedOnServer)
         {
             textures.Remove(fileName);
         }
-
-        nameText.text = string.Empty;
-        contentText.text = string.Empty;
-        backgroundImage.texture = null;
-        characterImage.texture = null;
+        nameText.text = contentText.text = string.Empty;
+        backgroundImage.texture = characterImage.texture = null;
         characterImage.gameObject.SetActive(false);
-
-        this.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         NextLine();
     }
 
     /// <summary>
-    /// Goes to the next line. Ignored while an effect plays or D1b is open; on a line whose choice
-    /// was dismissed it opens D1b again.
+    /// Goes to the next line. Ignored while an effect plays or D1b is open; on a line whose choices
+    /// were closed without a choice it opens D1b again.
     /// </summary>
     public void OnTapScreen()
     {
-        if (story == null || isPlayingEffect || GameControllerScript.instance.screenD1b.activeSelf)
+        if (isPlayingEffect || GameControllerScript.instance.screenD1b.activeSelf)
         {
             return;
         }
-
-        if (index >= 0 && HasChoices(lines[index]))
+        if (story.lines[index].choices.Count > 0)
         {
-            ShowChoices(lines[index]);
+            ShowChoices(story.lines[index]);
         }
         else
         {
@@ -92,29 +89,28 @@ public class ScreenD1aScript : ScreenBaseScript
     protected override void OnBack()
     {
         base.OnBack();
-        Debug.Log("OnBack");
-        Leave();
+        SoundControllerScript.instance.StopAudio();
+        GameControllerScript.instance.OnBackFromScreenD1a();
     }
 
     private void NextLine()
     {
         index++;
-        if (index >= lines.Count)
+        if (index >= story.lines.Count)
         {
             OnStoryDone();
             return;
         }
 
-        Line line = lines[index];
+        Line line = story.lines[index];
         if (IsEffect(line.effect, EffectName.BLACK_OUT) || IsEffect(line.effect, EffectName.WHITE_OUT))
         {
-            // The line is shown once the effect ends.
-            int shownIndex = index;
+            // The line is shown once the effect ends. ScreenEffectScript calls its latest onDone,
+            // twice when Show's own white-out is still running, and also after the reader was left.
             isPlayingEffect = true;
             GameControllerScript.instance.screenEffect.GetComponent<ScreenEffectScript>().Show(line.effect, () =>
             {
-                // onDone can come twice when it overlaps Show's own white-out, and after back.
-                if (story != null && shownIndex == index)
+                if (isPlayingEffect && gameObject.activeSelf)
                 {
                     isPlayingEffect = false;
                     RenderLine(line);
@@ -129,15 +125,14 @@ public class ScreenD1aScript : ScreenBaseScript
 
     private void RenderLine(Line line)
     {
-        nameText.text = line.name != null ? line.name : string.Empty;
-        contentText.text = line.content != null ? line.content : string.Empty;
+        nameText.text = line.name;
+        contentText.text = line.content;
 
         // An empty background or character keeps the one already shown.
         if (!string.IsNullOrEmpty(line.background))
         {
             LoadTexture(line.background, (texture) => backgroundImage.texture = texture);
         }
-
         if (!string.IsNullOrEmpty(line.character))
         {
             characterImage.gameObject.SetActive(true);
@@ -156,12 +151,12 @@ public class ScreenD1aScript : ScreenBaseScript
 
         if (!string.IsNullOrEmpty(line.sound))
         {
-            PlayVoice(line.sound);
+            StartCoroutine(PlayVoice(line.sound));
         }
 
         MarkLineRead(line);
 
-        if (HasChoices(line))
+        if (line.choices.Count > 0)
         {
             ShowChoices(line);
         }
@@ -175,7 +170,7 @@ public class ScreenD1aScript : ScreenBaseScript
     {
         GameControllerScript.instance.GoToScreenD1b(line.choices, (selectedIndex) =>
         {
-            if (selectedIndex == ScreenD1bScript.NOT_SELECTED || story == null)
+            if (selectedIndex == ScreenD1bScript.NOT_SELECTED)
             {
                 return;
             }
@@ -185,7 +180,6 @@ public class ScreenD1aScript : ScreenBaseScript
             {
                 UserData.instance.AddChoiceSelectedOfLine(choice.lineId, choice.identification);
                 UserData.instance.AddScore(choice.score);
-                UserData.instance.SaveAsJson();
             }
             NextLine();
         });
@@ -233,35 +227,18 @@ public class ScreenD1aScript : ScreenBaseScript
         {
             UserData.instance.MarkReadedSideStory(story.sideStoryId);
         }
-        else if (!story.isPrologueStory && story.episodeId == Constants.MAX_EPISODE && story.identification == Constants.MAX_STORY_IN_EPISODE)
+        else if (story.episodeId == Constants.MAX_EPISODE && story.identification == Constants.MAX_STORY_IN_EPISODE)
         {
             UserData.instance.SetIsReadingMainStoryDoneAll(true);
             GameState.instance.UnlockEndingStory();
         }
-        Leave();
-    }
-
-    /// <summary>
-    /// Saves and syncs what was read, stops the voice and returns to the screen that opened the
-    /// story.
-    /// </summary>
-    private void Leave()
-    {
-        if (story == null)
-        {
-            return;
-        }
-        story = null;
-
         UserData.instance.SaveAsJson();
         UserData.instance.SyncDataToServer();
-        SoundControllerScript.instance.StopAudio();
-        GameControllerScript.instance.OnBackFromScreenD1a();
+        OnBack();
     }
 
     /// <summary>
-    /// A texture from the cache, else from its file in persistentDataPath. A texture arriving after
-    /// the reader moved on is cached but not shown.
+    /// A texture from the cache, else from its file in persistentDataPath.
     /// </summary>
     private void LoadTexture(string fileName, Action<Texture2D> onLoaded)
     {
@@ -271,20 +248,11 @@ public class ScreenD1aScript : ScreenBaseScript
             onLoaded(cached);
             return;
         }
-
-        int shownIndex = index;
         new FileHelper().LoadTextureAsyn(this, Application.persistentDataPath + "/" + fileName, (texture) =>
         {
-            if (texture == null)
-            {
-                return;
-            }
             texture.name = fileName;
             textures[fileName] = texture;
-            if (story != null && shownIndex == index)
-            {
-                onLoaded(texture);
-            }
+            onLoaded(texture);
         });
     }
 
@@ -299,19 +267,13 @@ public class ScreenD1aScript : ScreenBaseScript
     }
 
     /// <summary>
-    /// The voice is the downloaded mp3; the clip is named by its file. Play stops the previous voice.
+    /// The voice is the downloaded mp3; Play stops the voice before it.
     /// </summary>
-    private void PlayVoice(string fileName)
+    private IEnumerator PlayVoice(string fileName)
     {
-        if (FileHelper.IsExists(Application.persistentDataPath + "/" + fileName))
-        {
-            SoundControllerScript.instance.Play(AudioClip.Create(fileName, 1, 1, 44100, false));
-        }
-    }
-
-    private static bool HasChoices(Line line)
-    {
-        return line.choices != null && line.choices.Count > 0;
+        UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip("file://" + Application.persistentDataPath + "/" + fileName, AudioType.MPEG);
+        yield return request.SendWebRequest();
+        SoundControllerScript.instance.Play(DownloadHandlerAudioClip.GetContent(request));
     }
 
     private static bool IsEffect(string effect, string name)

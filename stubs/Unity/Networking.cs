@@ -12,6 +12,8 @@ namespace UnityEngine
     {
         public virtual bool isDone { get { return true; } }
     }
+
+    public enum AudioType { MPEG }
 }
 
 namespace UnityEngine.Networking
@@ -39,6 +41,23 @@ namespace UnityEngine.Networking
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
+
+    // The clip of a loaded sound file, named by the file (nothing is heard).
+    public class DownloadHandlerAudioClip : DownloadHandler
+    {
+        public static AudioClip GetContent(UnityWebRequest www)
+        {
+            return AudioClip.Create(System.IO.Path.GetFileName(www.url), 44100, 1, 44100, false);
+        }
+    }
+
+    public static class UnityWebRequestMultimedia
+    {
+        public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
+        {
+            return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAudioClip() };
+        }
+    }
 
     // A failed connection (or Engine.networkReachable false): error set, isNetworkError, responseCode 0.
     // An HTTP error status: error "HTTP/1.1 <code> <reason>", isHttpError, the body still in downloadHandler.
@@ -85,22 +104,31 @@ namespace UnityEngine.Networking
             string failure = null;
             try
             {
-                if (!Engine.networkReachable) throw new HttpRequestException("network off");
-                var request = new HttpRequestMessage(new HttpMethod(method), url);
-                if (uploadHandler != null) request.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
-                foreach (var h in headers)
+                // A local file (file://) is read from disk, network or not.
+                if (url.StartsWith("file://"))
                 {
-                    if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                    {
-                        if (request.Content != null) request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
-                    else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    body = System.IO.File.ReadAllBytes(new Uri(url).LocalPath);
+                    code = 200;
                 }
-                using (var response = await client.SendAsync(request).ConfigureAwait(false))
+                else
                 {
-                    code = (long)response.StatusCode;
-                    body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    if (code >= 400) failure = "HTTP/1.1 " + code + " " + response.ReasonPhrase;
+                    if (!Engine.networkReachable) throw new HttpRequestException("network off");
+                    var request = new HttpRequestMessage(new HttpMethod(method), url);
+                    if (uploadHandler != null) request.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
+                    foreach (var h in headers)
+                    {
+                        if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                        {
+                            if (request.Content != null) request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                        }
+                        else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    }
+                    using (var response = await client.SendAsync(request).ConfigureAwait(false))
+                    {
+                        code = (long)response.StatusCode;
+                        body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                        if (code >= 400) failure = "HTTP/1.1 " + code + " " + response.ReasonPhrase;
+                    }
                 }
             }
             catch (Exception)

@@ -1,0 +1,34 @@
+using Xunit;
+
+/// <summary>
+/// A story fetch that fails in each way a request can fail: a notice, no spinner left, no reader, nothing spent.
+/// </summary>
+public class ErrorPathTests
+{
+    [Theory]
+    [InlineData("server error", "ストーリーが見つかりません。")] // the server's own message
+    [InlineData("unparseable reply", "サーバーからのデータを読み込めませんでした。")]
+    [InlineData("failed download", "データのダウンロードに失敗しました。通信環境をご確認ください。")]
+    [InlineData("no network", "Cannot connect to destination host")]
+    public void StoryFetchFailureShowsNoticeAndSpendsNothing(string fault, string notice)
+    {
+        using var server = new Server();
+        var phone = new Device(server);
+        phone.Do("tap ScreenA1Script OnTapScreen");
+        var game = phone.Game;
+        game.screenNotification.SetActive(false);
+        int episode = fault == "server error" ? 9 : 1;
+        if (fault == "unparseable reply") phone.SetStatic("Constants", "HOST", server.Url + "/uploads/images/bg_01.png?");
+        if (fault == "failed download") phone.SetStatic("Constants", "IMAGE_RESOURCE_PATH", server.Url + "/uploads/none/");
+        if (fault == "no network") phone.SetStatic("UnityEngine.Engine", "networkReachable", false);
+
+        Device.Invoke(game.screenB1.GetComponent(phone.Type("ScreenB1Script")), "GetStoryData", episode, 1, game.screenB1, 1);
+        phone.Do("wait 2");
+
+        Assert.True((bool)game.screenNotification.activeSelf);
+        Assert.Equal(notice, (string)phone.Script("screenNotification", "ScreenNotificationScript").messageText.text);
+        Assert.False((bool)game.screenLoading.activeSelf);
+        Assert.False((bool)game.screenD1a.activeSelf);
+        Assert.Equal((5, 1), ((int)phone.Instance("UserData").heart, (int)phone.Instance("UserData").currentStoryId));
+    }
+}

@@ -1,0 +1,413 @@
+using System.Reflection;
+using Xunit;
+
+/// <summary>
+/// The rules of UserData, called directly in the tests' own load context (its statics are shared, so each test loads the state it needs).
+/// </summary>
+public class UserDataRuleTests
+{
+    static readonly string data = Directory.CreateTempSubdirectory("rules").FullName;
+
+    static UserData Load(string json)
+    {
+        UnityEngine.Application.persistentDataPath = data;
+        UnityEngine.PlayerPrefs.SetString("UserData", json);
+        UserData.instance.LoadUserData();
+        return UserData.instance;
+    }
+
+    [Theory]
+    [InlineData(2, 2, 3, 0, 1, 2, 4, 0)] // a whole kibidango goes first, the thirds wait
+    [InlineData(0, 1, 3, 0, 0, 0, 3, 1)]
+    [InlineData(0, 2, 3, 1, 0, 0, 4, 0)] // 1 + 2 thirds make a heart
+    [InlineData(0, 2, 4, 2, 0, 0, 5, 1)] // 4 thirds: a heart and a third
+    [InlineData(0, 0, 3, 2, 0, 0, 3, 2)] // nothing to spend
+    public void RecoverStrength(int kibidango, int kibidangoLeft, int heart, int heartLeft, int kibidangoAfter, int kibidangoLeftAfter, int heartAfter, int heartLeftAfter)
+    {
+        var user = Load($"{{\"kibidango\":{kibidango},\"kibidangoLeft\":{kibidangoLeft},\"heart\":{heart},\"heartLeft\":{heartLeft}}}");
+        user.RecoverStrength();
+        Assert.Equal((kibidangoAfter, kibidangoLeftAfter, heartAfter, heartLeftAfter), (user.kibidango, user.kibidangoLeft, user.heart, user.heartLeft));
+    }
+
+    [Theory]
+    [InlineData(0, 0, 1f / 3, 0, 1)]
+    [InlineData(0, 2, 1f / 3, 1, 0)] // the third third makes a whole one
+    [InlineData(4, 1, 2f / 3, 5, 0)]
+    [InlineData(0, 1, 0.5f, 0, 1)] // other amounts add nothing
+    public void BonusKibodango(int kibidango, int kibidangoLeft, float bonus, int kibidangoAfter, int kibidangoLeftAfter)
+    {
+        var user = Load($"{{\"kibidango\":{kibidango},\"kibidangoLeft\":{kibidangoLeft}}}");
+        user.BonusKibodango(bonus);
+        Assert.Equal((kibidangoAfter, kibidangoLeftAfter), (user.kibidango, user.kibidangoLeft));
+    }
+
+    [Theory]
+    [InlineData(5, 1, 4)]
+    [InlineData(5, 5, 0)]
+    [InlineData(3, 5, 0)] // clamped, never negative
+    [InlineData(2, 0, 2)]
+    public void UseHeart(int heart, int cost, int heartAfter)
+    {
+        var user = Load($"{{\"heart\":{heart}}}");
+        user.UseHeart(cost);
+        Assert.Equal(heartAfter, user.heart);
+    }
+
+    [Theory]
+    [InlineData("2026-12-13", 2, 15, 5, 0)] // a new date refills and resets the videos
+    [InlineData("", 0, 3, 5, 0)]
+    [InlineData("2026-12-14", 2, 15, 2, 15)] // once a date
+    public void ResetHeartOncePerServerDate(string resetHeartDate, int heart, int videos, int heartAfter, int videosAfter)
+    {
+        var user = Load($"{{\"resetHeartDate\":\"{resetHeartDate}\",\"heart\":{heart},\"watchedVideoPerDayCount\":{videos}}}");
+        user.ResetHeart("2026-12-14");
+        Assert.Equal((heartAfter, videosAfter, "2026-12-14"), (user.heart, user.watchedVideoPerDayCount, user.resetHeartDate));
+    }
+
+    [Theory]
+    [InlineData(2, 1, "2 + 1/3")]
+    [InlineData(3, 0, "3")]
+    [InlineData(0, 2, "2/3")]
+    [InlineData(0, 0, "0")]
+    public void KibidangoAndHeartDisplays(int whole, int thirds, string text)
+    {
+        var user = Load($"{{\"kibidango\":{whole},\"kibidangoLeft\":{thirds},\"heart\":{whole},\"heartLeft\":{thirds}}}");
+        Assert.Equal(text, user.kibidangoDisplay());
+        Assert.Equal(text, user.HeartDisplay());
+    }
+
+    [Theory]
+    [InlineData("main")]
+    [InlineData("special")]
+    [InlineData("normal")]
+    [InlineData("side")]
+    public void LastReadLineIdsOnlyMoveForward(string kind)
+    {
+        var user = Load("{}");
+        Func<int> read = kind switch
+        {
+            "main" => () => user.lastReadedMainStoryLineId,
+            "special" => () => user.lastReadedSpecialEndingLineId,
+            "normal" => () => user.lastReadedNormalEndingLineId,
+            _ => () => user.GetLastReadedSideStoryLineId("s1"),
+        };
+        Action<int> set = kind switch
+        {
+            "main" => user.SetLastReadedMainStoryLineId,
+            "special" => user.SetLastReadedSpecialEndingLineId,
+            "normal" => user.SetLastReadedNormalEndingLineId,
+            _ => id => user.SetLastReadedSideStoryLineId("s1", id),
+        };
+        set(10);
+        set(4);
+        Assert.Equal(10, read());
+        set(12);
+        Assert.Equal(12, read());
+        Assert.Equal(0, user.GetLastReadedSideStoryLineId("s2"));
+    }
+
+    [Fact]
+    public void FirstChoiceOfALineIsKept()
+    {
+        var user = Load("{}");
+        user.AddChoiceSelectedOfLine(7, 71);
+        user.AddChoiceSelectedOfLine(7, 72);
+        Assert.Equal(71, user.GetChoiceSelectedOfLine(7));
+        Assert.False(user.IsThisLineSelectecChoice(8));
+    }
+
+    [Fact]
+    public void ResetUserProcessDataRestartsOnlyTheProgress()
+    {
+        var user = Load("{\"currentEpisodeId\":3,\"currentStoryId\":7,\"score\":25,\"isReadingMainStoryDoneAll\":true,\"isNeedResetUserProcessData\":true," +
+            "\"choiceSelectedOfLine\":{\"7\":71},\"lastReadedMainStoryLineId\":500,\"isUnlockedSpecialEnding\":true,\"heart\":2,\"kibidango\":4,\"purchasedSideStoryIds\":[\"s1\"]}");
+        user.ResetUserProcessData();
+        user.LoadUserData();
+        user = UserData.instance;
+        Assert.Equal((1, 1, 0, false, false, true, 0), (user.currentEpisodeId, user.currentStoryId, user.score, user.isReadingMainStoryDoneAll,
+            user.isNeedResetUserProcessData, user.isReadingMainStoryAgain, user.choiceSelectedOfLine.Count));
+        Assert.Equal((500, true, 2, 4, true), (user.lastReadedMainStoryLineId, user.isUnlockedSpecialEnding, user.heart, user.kibidango, user.IsPurchasedSideStory("s1")));
+    }
+}
+
+/// <summary>
+/// Reaching into a booted device: its classes' singletons, a screen's script, any method (private ones too), objects made from JSON.
+/// </summary>
+public sealed partial class Device
+{
+    public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
+
+    public dynamic Instance(string type) => Type(type).GetField("instance").GetValue(null);
+
+    public dynamic Game => Instance("GameControllerScript");
+
+    public dynamic Script(string screen, string type)
+    {
+        object game = Game;
+        return ((dynamic)game.GetType().GetField(screen).GetValue(game)).GetComponent(Type(type));
+    }
+
+    public void SetStatic(string type, string field, object value) => Type(type).GetField(field).SetValue(null, value);
+
+    public dynamic Json(string type, string json) => Json(Type(type), json);
+
+    public dynamic Json(Type type, string json) => Type("JsonHelper").GetMethod("ToObject").MakeGenericMethod(type).Invoke(null, new object[] { json });
+
+    public static dynamic Invoke(object target, string method, params object[] args) => target.GetType()
+        .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+        .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
+
+    public IEnumerable<dynamic> Components(object gameObject, string type) =>
+        (IEnumerable<object>)gameObject.GetType().GetMethod("GetComponentsInChildren").MakeGenericMethod(Type(type)).Invoke(gameObject, new object[] { true });
+}
+
+public sealed class Home : IDisposable
+{
+    public readonly Server Server = new Server();
+    public readonly Device Phone;
+
+    public Home()
+    {
+        Phone = new Device(Server);
+        Phone.Do("tap ScreenA1Script OnTapScreen");
+    }
+
+    public void Dispose() => Server.Dispose();
+}
+
+/// <summary>
+/// Rules of the screen scripts, called on the scripts of one booted device.
+/// </summary>
+public class ScreenRuleTests : IClassFixture<Home>
+{
+    readonly Home home;
+    readonly Device phone;
+
+    public ScreenRuleTests(Home home)
+    {
+        this.home = home;
+        phone = home.Phone;
+    }
+
+    dynamic User => phone.Instance("UserData");
+    dynamic B1 => phone.Script("screenB1", "ScreenB1Script");
+
+    void Progress(int episode, int story, bool again = false, bool doneAll = false, bool normalEndingDone = false, bool specialEndingDone = false)
+    {
+        var user = User;
+        user.currentEpisodeId = episode;
+        user.currentStoryId = story;
+        user.isReadingMainStoryAgain = again;
+        user.isReadingMainStoryDoneAll = doneAll;
+        user.isReadingNormalEndingStoryDoneAll = normalEndingDone;
+        user.isReadingSpecialEndingStoryDoneAll = specialEndingDone;
+    }
+
+    [Theory]
+    [InlineData(false, false, false, false, false, false, 1)]
+    [InlineData(true, false, false, false, false, false, 5)] // voice
+    [InlineData(true, false, false, true, false, false, 0)] // re-reading
+    [InlineData(false, true, true, false, false, false, 5)] // an ending the first time
+    [InlineData(false, true, true, false, true, false, 0)]
+    [InlineData(false, true, false, false, true, false, 5)] // the other ending was read, not this one
+    [InlineData(false, true, false, true, false, false, 5)] // re-reading does not make an unread ending free
+    [InlineData(false, true, false, true, false, true, 0)]
+    public void RequiredHeart(bool voice, bool ending, bool special, bool again, bool specialDone, bool normalDone, int hearts)
+    {
+        Progress(1, 1, again, false, normalDone, specialDone);
+        var story = phone.Json("Story", $"{{\"_id\":1,\"episodeId\":1,\"isVoice\":{J(voice)},\"isEndingStory\":{J(ending)},\"isSpecialEnding\":{J(special)}}}");
+        Assert.Equal(hearts, (int)B1.GetRequiredHeart(story));
+    }
+
+    static string J(bool value) => value ? "true" : "false";
+
+    [Theory]
+    [InlineData(1, 1, 1, 1, 2)]
+    [InlineData(1, 50, 50, 2, 1)] // rolls over to the next episode
+    [InlineData(4, 50, 50, 5, 1)]
+    [InlineData(5, 50, 50, 5, 50)] // stays on the last story
+    [InlineData(2, 10, 3, 2, 10)] // an older story moves nothing
+    public void SaveCurrentStoryEpisode(int episode, int current, int read, int episodeAfter, int currentAfter)
+    {
+        Progress(episode, current);
+        Device.Invoke(B1, "SaveCurrentStoryEpisode", phone.Json("Story", $"{{\"_id\":{read},\"episodeId\":{episode}}}"));
+        Assert.Equal((episodeAfter, currentAfter), ((int)User.currentEpisodeId, (int)User.currentStoryId));
+    }
+
+    [Theory]
+    [InlineData(1, false, false, false, "1")]
+    [InlineData(5, false, false, false, "5")] // every fifth story has a voice
+    [InlineData(1, true, false, false, "5")] // main story done: the ending's cost
+    [InlineData(5, false, true, false, "0")]
+    [InlineData(1, true, false, true, "0")]
+    public void HeartText(int story, bool doneAll, bool again, bool endingDone, string text)
+    {
+        Progress(1, story, again, doneAll, endingDone);
+        Device.Invoke(B1, "RenderHeartRequired");
+        Assert.Equal(text, (string)B1.heartRequiredText.text);
+    }
+
+    [Theory]
+    [InlineData(2, 5, false, false, "OOOLL")]
+    [InlineData(1, 1, false, false, "LLLLL")]
+    [InlineData(3, 1, false, false, "OOOOL")]
+    [InlineData(1, 1, true, false, "OOOOO")] // re-reading
+    [InlineData(1, 1, false, true, "OOOOO")] // main story done
+    public void StoryTilesLock(int episode, int story, bool again, bool doneAll, string expected)
+    {
+        var tab = phone.Script("screenC2C3", "ScreenC2C3Script").storyTab;
+        if (!(bool)phone.Game.screenC2C3.activeSelf) phone.Game.GoToScreenC2C3();
+        phone.Do("wait 2");
+        Progress(episode, story, again, doneAll);
+        tab.GetComponent(phone.Type("StoryTabContentScript")).RefreshStoryImages();
+        var tiles = phone.Components((object)tab, "StoryImageScript").Where(t => t.GetStory() != null).ToList();
+        string locks = string.Concat(new[] { (1, 3), (1, 5), (2, 4), (2, 5), (3, 1) }.Select(id =>
+            tiles.First(t => (int)t.GetStory().episodeId == id.Item1 && (int)t.GetStory().identification == id.Item2).activeImage.gameObject.activeSelf ? 'L' : 'O'));
+        Assert.Equal(expected, locks);
+    }
+
+    [Theory]
+    [InlineData(-0.05f, 5, 1f)] // past the first page: wraps to the last
+    [InlineData(0.1f, 1, 0f)]
+    [InlineData(0.15f, 2, 0.25f)]
+    [InlineData(0.3f, 2, 0.25f)]
+    [InlineData(0.45f, 3, 0.5f)]
+    [InlineData(0.55f, 3, 0.5f)]
+    [InlineData(0.8f, 4, 0.75f)]
+    [InlineData(0.9f, 5, 1f)]
+    [InlineData(1.05f, 1, 0f)] // past the last page: wraps to the first
+    public void CarouselSnapsToNearestPage(float dragged, int page, float snapped)
+    {
+        var carousel = phone.Instance("CharactersScrollViewScript");
+        var scroll = carousel.GetComponent(phone.Type("UnityEngine.UI.ScrollRect"));
+        scroll.horizontalNormalizedPosition = dragged;
+        carousel.OnEndDrag(null);
+        Assert.Equal(page, (int)User.screenB1BackgroundIndex);
+        Assert.Equal(snapped, (float)scroll.horizontalNormalizedPosition, 3);
+    }
+
+    [Theory]
+    [InlineData(2, 1, "33100")]
+    [InlineData(0, 2, "20000")]
+    [InlineData(4, 2, "33332")]
+    [InlineData(7, 2, "33333")] // more than the gauge holds
+    [InlineData(5, 1, "33333")] // a full gauge has no room for the third
+    public void HeartGauge(int heart, int heartLeft, string levels)
+    {
+        var gauge = phone.Instance("HeartContainerScript");
+        gauge.RenderHearts(2, 2);
+        gauge.RenderHearts(heart, heartLeft);
+        Assert.Equal(levels, string.Concat(((IEnumerable<dynamic>)gauge.heartImages).Select(i => ((string)i.sprite.name).Last())));
+    }
+
+    [Theory]
+    [InlineData("Title", "short text", "ab", "Title", "short text", "___")]
+    [InlineData("0123456789abcdefXYZ", "0123456789abcdefghijklmnopqrstuvwxyzABCD", "a1", "0123456789abcdef...", "0123456789abcdefghijklmnopqrstuv...", "____")]
+    [InlineData("T", "first\nsecond line is far too long to fit", "", "T", "first\nsecond line is f...", "")]
+    [InlineData("T", "a first line that is long\nnext\nthird", "123", "T", "a first line that is long...", "____")]
+    public void AnnouncementTextCutAndLinkUnderline(string title, string content, string link, string titleShown, string contentShown, string underline)
+    {
+        var message = phone.Json("Message", Newtonsoft.Json.JsonConvert.SerializeObject(new { _id = "cut", title, content, linkText = link, webUrl = "", imageUrl = "" }));
+        var dialog = phone.Script("screenB1e1", "ScreenB1e1Script");
+        dialog.Show(message, (Action<string>)(_ => { }));
+        Assert.Equal((titleShown, contentShown, underline), ((string)dialog.title.text, (string)dialog.content.text, (string)dialog.linkTextUnderLine.text));
+    }
+
+    [Theory]
+    [InlineData("screenA3", "abcdef", "123456", false, false)] // 6 and 10 characters pass
+    [InlineData("screenA3", "abcdefghij", "1234567890", false, false)]
+    [InlineData("screenA3", "abcde", "12345678901", true, true)]
+    [InlineData("screenA3", "abcdeé", "abc-de", true, true)] // Latin letters and digits only
+    [InlineData("screenA2", "abcdeé", "abc-de", false, false)] // restore checks only lengths
+    [InlineData("screenA2", "abcdefghijk", "12345", true, true)]
+    public void FormChecks(string screen, string id, string password, bool idError, bool passwordError)
+    {
+        home.Server.Send("/api/users", Newtonsoft.Json.JsonConvert.SerializeObject(new { uid = id, password = "other1" }));
+        phone.Game.screenNotification.SetActive(false);
+        if (screen == "screenA2") phone.Game.GoToScreenA2(); else phone.Game.GoToScreenA3();
+        phone.Do("wait 1");
+        var form = phone.Script(screen, screen == "screenA2" ? "ScreenA2Script" : "ScreenA3Script");
+        form.idInputField.text = id;
+        form.passwordInputField.text = password;
+        form.ValidateForm();
+        phone.Do("wait 1");
+        Assert.Equal((idError, passwordError), ((bool)form.idTextError.gameObject.activeSelf, (bool)form.passwordTextError.gameObject.activeSelf));
+        // A form that passes asks the server, which refuses (the id is taken, or the pair is wrong) with its message.
+        Assert.Equal(!idError && !passwordError, (bool)phone.Game.screenNotification.activeSelf);
+    }
+
+    [Theory]
+    [InlineData("1.0", "1.0", "false", false, false)]
+    [InlineData("1.00", "1.0", "false", true, false)] // compared as strings
+    [InlineData("0.9", "1.0", "false", true, false)] // older counts too
+    [InlineData("1.0", "2.0", "false", false, false)] // an Android phone looks at the Android version only
+    [InlineData("1.0", "1.0", "true", false, true)]
+    public void VersionAndMaintenanceChecks(string android, string ios, string maintain, bool update, bool maintenance)
+    {
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_ANDROID_VERSION", android);
+            Environment.SetEnvironmentVariable("GAME_SERVER_IOS_VERSION", ios);
+            Environment.SetEnvironmentVariable("GAME_SERVER_MAINTAIN", maintain);
+            var game = phone.Game;
+            game.screenA1a.SetActive(false);
+            game.screenG.SetActive(false);
+            phone.Instance("GameConfig").CompareVersion(game);
+            phone.Instance("GameConfig").CheckIsMaintain(game);
+            phone.Do("wait 1");
+            Assert.Equal((update, maintenance), ((bool)game.screenA1a.activeSelf, (bool)game.screenG.activeSelf));
+        }
+        finally
+        {
+            foreach (string name in new[] { "GAME_SERVER_ANDROID_VERSION", "GAME_SERVER_IOS_VERSION", "GAME_SERVER_MAINTAIN" }) Environment.SetEnvironmentVariable(name, null);
+        }
+    }
+
+    [Theory]
+    [InlineData(1000L, true)]
+    [InlineData(0L, false)]
+    [InlineData(-1000L, false)]
+    [InlineData(null, false)] // no metadata for the file
+    public void FileUpdatedOnServerChecks(long? serverAhead, bool updated)
+    {
+        string name = "check_" + serverAhead + ".png", path = Path.Combine(phone.Data, name);
+        File.WriteAllBytes(path, new byte[] { 1 });
+        var written = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        File.SetLastWriteTimeUtc(path, written);
+        long local = (long)(written - DateTime.UnixEpoch).TotalMilliseconds;
+        string meta = serverAhead == null ? "{}" : $"{{\"{name}\":{{\"lastModified\":{local + serverAhead}}}}}";
+
+        var metaType = typeof(Dictionary<,>).MakeGenericType(typeof(string), phone.Type("FileMetaData"));
+        var tab = phone.Script("screenC2C3", "ScreenC2C3Script").imageTab.GetComponent(phone.Type("ImageTabContentScript"));
+        List<string> changed = Device.Invoke(tab, "CheckIsFilesUpdatedOnServer", new List<string> { name }, phone.Json(metaType, meta));
+        Assert.Equal(updated, changed.Contains(name));
+
+        var urls = new List<string>();
+        phone.Instance("GameState").storyResourceUpdatedOnServer.Clear();
+        Device.Invoke(B1, "CheckIfFileUpdatedOnServer", phone.Json("Story", "{\"filesMetaData\":" + meta + "}"), phone.Data + "/" + name, name, urls, "url/" + name);
+        Assert.Equal(updated, urls.Contains("url/" + name));
+        Assert.Equal(updated, (bool)phone.Instance("GameState").storyResourceUpdatedOnServer.Contains(name));
+    }
+
+    [Theory]
+    [InlineData("\"_id\":50,\"episodeId\":5", 20, "done special")] // the last main story unlocks the ending its score earns
+    [InlineData("\"_id\":50,\"episodeId\":5", 19, "done normal")]
+    [InlineData("\"_id\":49,\"episodeId\":5", 20, "")]
+    [InlineData("\"_id\":1,\"isEndingStory\":true", 20, "reset")] // an ending asks for the restart
+    [InlineData("\"sideStoryId\":\"s9\"", 20, "side")]
+    public void EndOfStory(string story, int score, string expected)
+    {
+        var user = User;
+        user.score = score;
+        user.isReadingMainStoryDoneAll = user.isUnlockedSpecialEnding = user.isUnlockedNormalEnding = user.isNeedResetUserProcessData = false;
+        user.readedSideStoryIds.Clear();
+        phone.Game.GoToScreenD1a(phone.Json("Story", "{" + story + ",\"lines\":[{\"_id\":2491,\"name\":\"n\",\"content\":\"c\",\"choices\":[]}]}"), phone.Game.screenB1);
+        phone.Do("wait 1", "tap ScreenD1aScript OnTapScreen");
+        Assert.False((bool)phone.Game.screenD1a.activeSelf);
+        user = User;
+        string flags = string.Join(" ", new[] { ((bool)user.isReadingMainStoryDoneAll, "done"), ((bool)user.isUnlockedSpecialEnding, "special"),
+            ((bool)user.isUnlockedNormalEnding, "normal"), ((bool)user.isNeedResetUserProcessData, "reset"), ((bool)user.IsReadedSideStory("s9"), "side") }
+            .Where(f => f.Item1).Select(f => f.Item2));
+        Assert.Equal(expected, flags);
+    }
+}
