@@ -21,6 +21,8 @@ public static class Start
             if (Console.IsInputRedirected && line.Trim() != "") Console.WriteLine("> " + line.Trim());
             Console.Write(Do(line));
         }
+        // The engine writes PlayerPrefs to disk when the app quits.
+        PlayerPrefs.Save();
     }
 
     static string Env(string name, string fallback)

@@ -3,22 +3,12 @@ using Xunit;
 
 public class AlbumTests
 {
-    /// <summary>
-    /// A data folder holding a cached save (the start loads it), for states deep in the game.
-    /// </summary>
-    internal static string SavedData(object userData)
-    {
-        string data = Directory.CreateTempSubdirectory("game").FullName;
-        File.WriteAllText(Path.Combine(data, "playerprefs.json"), new JObject { ["UserData"] = JObject.FromObject(userData).ToString() }.ToString());
-        return data;
-    }
-
     [Fact]
     public void AlbumShowsReadStoriesEndingsCgAndBoughtSideStories()
     {
         using var server = new Server();
-        var phone = new Device(server, data: SavedData(new { currentStoryId = 12, lastReadedMainStoryLineId = 106, isUnlockedNormalEnding = true,
-            purchasedSideStoryIds = new[] { "ss01" }, lastReadedSideStoryLineIdMap = new { ss01 = 113 } }));
+        var phone = new Device(server, data: Device.CachedSave(JObject.FromObject(new { currentStoryId = 12, lastReadedMainStoryLineId = 106, isUnlockedNormalEnding = true,
+            purchasedSideStoryIds = new[] { "ss01" }, lastReadedSideStoryLineIdMap = new { ss01 = 113 } }).ToString()));
         string c2 = phone.Do("tap ScreenA1Script OnTapScreen", "tap ScreenB1Script OnAlbumStoryClick", "tap ScreenC1Script OnMainStoryClicked", "click EpisodeButton#1", "print");
         Assert.Contains("\"第1章 第11話\" image StoryImage\n", c2);
         Assert.Contains("\"第1章 第12話\" image StoryImage +activeImage", c2);

@@ -78,6 +78,16 @@ public sealed partial class Device
     public string Screen => Do("print");
 
     /// <summary>
+    /// A data folder holding a cached save (the start loads it), for states deep in the game: the given UserData JSON.
+    /// </summary>
+    public static string CachedSave(string userData, string data = null)
+    {
+        data ??= Directory.CreateTempSubdirectory("game").FullName;
+        File.WriteAllText(Path.Combine(data, "playerprefs.json"), new JObject { ["UserData"] = userData }.ToString());
+        return data;
+    }
+
+    /// <summary>
     /// The game's save as it stands in PlayerPrefs.
     /// </summary>
     public JObject Save => JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(Data, "playerprefs.json")))["UserData"]);

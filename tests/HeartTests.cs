@@ -6,9 +6,7 @@ public class HeartTests
     public void AddHeartSpendsKibidangoOrSendsToShop()
     {
         using var server = new Server();
-        string data = Directory.CreateTempSubdirectory("game").FullName;
-        File.WriteAllText(Path.Combine(data, "playerprefs.json"), "{\"UserData\":\"{\\\"kibidango\\\":1}\"}");
-        var phone = new Device(server, data: data);
+        var phone = new Device(server, data: Device.CachedSave("{\"kibidango\":1}"));
         string screen = phone.Do("tap ScreenA1Script OnTapScreen", "tap ScreenB1Script OnAddHeart", "tap ScreenB1aScript OnOkbutton", "print");
         Assert.Contains("[screenB1f]", screen);
         Assert.Equal((5, 1), ((int)phone.Save["heart"], (int)phone.Save["kibidango"]));

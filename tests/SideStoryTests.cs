@@ -6,7 +6,7 @@ public class SideStoryTests
     public void SideStoryListBuyReadAndPrologue()
     {
         using var server = new Server();
-        var phone = new Device(server, data: AlbumTests.SavedData(new { purchasedSideStoryIds = new[] { "ss01" } }));
+        var phone = new Device(server, data: Device.CachedSave("{\"purchasedSideStoryIds\":[\"ss01\"]}"));
         string e1 = phone.Do("tap ScreenA1Script OnTapScreen", "tap ScreenB1Script OnEventButtonClick", "print");
         Assert.Contains("SideStoryBanner(Clone): button image loaded 2x2 +boughtImage\n  SideStoryBanner(Clone): button image loaded 2x2\n", e1);
         string e2a = phone.Do("click SideStoryBanner#2", "print");

@@ -22,21 +22,11 @@ public sealed partial class Device
 
 public class StartTests
 {
-    /// <summary>
-    /// A data folder holding a cached save: the fields given over the defaults.
-    /// </summary>
-    static string CachedSave(string fields, string data = null)
-    {
-        data ??= Directory.CreateTempSubdirectory("game").FullName;
-        File.WriteAllText(Path.Combine(data, "playerprefs.json"), new JObject { ["UserData"] = fields }.ToString());
-        return data;
-    }
-
     [Fact]
     public void StartShowsTitleOverHomeWithCachedSaveAndMusicThenTapStarts()
     {
         using var server = new Server();
-        var phone = new Device(server, data: CachedSave("{\"kibidango\":7}"));
+        var phone = new Device(server, data: Device.CachedSave("{\"kibidango\":7}"));
         string screen = phone.Screen;
         Assert.InRange(screen.IndexOf("[screenB1]"), 0, screen.IndexOf("[screenA1]")); // B1 built behind A1
         Assert.DoesNotContain("[screenLoading]", screen); // the loading shown over A1 was hidden
@@ -89,13 +79,13 @@ public class StartTests
         try
         {
             using var server = new Server();
-            string data = CachedSave("{\"heart\":1,\"resetHeartDate\":\"2027-02-28\",\"watchedVideoPerDayCount\":15}");
+            string data = Device.CachedSave("{\"heart\":1,\"resetHeartDate\":\"2027-02-28\",\"watchedVideoPerDayCount\":15}");
             var phone = new Device(server, data: data);
             Assert.Equal(5, (int)phone.Save["heart"]);
             Assert.Equal(0, (int)phone.Save["watchedVideoPerDayCount"]);
             Assert.Equal("2027-03-01", (string)phone.Save["resetHeartDate"]);
             // Started again on the same date with hearts spent: no second refill.
-            CachedSave("{\"heart\":2,\"resetHeartDate\":\"2027-03-01\"}", data);
+            Device.CachedSave("{\"heart\":2,\"resetHeartDate\":\"2027-03-01\"}", data);
             Assert.Equal(2, (int)new Device(server, data: data).Save["heart"]);
         }
         finally
@@ -108,7 +98,7 @@ public class StartTests
     public void DeviceNodeSetToCleanWipesSaveShowsTitleAndNoticeAndIsWrittenBack()
     {
         using var server = new Server();
-        var phone = new Device(server, data: CachedSave("{\"kibidango\":4}"));
+        var phone = new Device(server, data: Device.CachedSave("{\"kibidango\":4}"));
         string node = "/firebase/WONDER_LAND/devices/device-1";
         Assert.Equal("{\"needCleanData\":false}", server.Get(node));
         Assert.Contains("/topics/all", (IEnumerable<string>)phone.StaticPath("Firebase.Messaging.FirebaseMessaging", "subscribedTopics"));

@@ -11,10 +11,8 @@ public class StoryTests
     /// </summary>
     internal static Device BootWithSave(Server server, string fields)
     {
-        string data = Directory.CreateTempSubdirectory("game").FullName;
         string save = "{" + fields + ",\"resetHeartDate\":" + server.Get("/api/utils/date/") + ",\"preventMessageIds\":[\"msg01\",\"msg02\",\"msg03\"]}";
-        File.WriteAllText(Path.Combine(data, "playerprefs.json"), new JObject { ["UserData"] = save }.ToString());
-        return new Device(server, data: data);
+        return new Device(server, data: Device.CachedSave(save));
     }
 
     [Fact]
