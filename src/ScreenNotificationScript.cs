@@ -44,6 +44,7 @@ public class ScreenNotificationScript : ScreenBaseScript
   public void Show(string message)
   {
     messageText.text = message;
+    closeButton.gameObject.SetActive(true);
     this.gameObject.SetActive(true);
     dialog.GetComponent<Animator>().SetTrigger(Constants.ANIMATION_APPEAR);
   }

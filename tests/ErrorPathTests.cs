@@ -31,4 +31,17 @@ public class ErrorPathTests
         Assert.False((bool)game.screenD1a.activeSelf);
         Assert.Equal((5, 1), ((int)phone.Instance("UserData").heart, (int)phone.Instance("UserData").currentStoryId));
     }
+
+    [Fact]
+    public void StartPullErrorShowsTheServerMessageWithoutCloseAndLaterNoticesCloseAgain()
+    {
+        using var server = new Server();
+        var phone = new Device(server, data: Device.CachedSave("{\"accessToken\":\"unknown\"}"));
+        string screen = phone.Screen;
+        screen = screen.Substring(screen.IndexOf("[screenNotification]"));
+        Assert.Matches("messageText: \"[^\"]+\"", screen);
+        Assert.DoesNotContain("closeButton", screen);
+        screen = phone.Do("back", "tap ScreenA1Script OnTapScreen", "tap ScreenB1Script UnderDevelopment", "print");
+        Assert.Contains("closeButton", screen.Substring(screen.IndexOf("[screenNotification]")));
+    }
 }
