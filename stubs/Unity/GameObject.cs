@@ -214,7 +214,6 @@ namespace UnityEngine
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
         Vector3 localPos;
-        public Vector3 localScale = new Vector3(1, 1, 1);
         public Vector3 localEulerAngles;
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
@@ -250,8 +249,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public void Translate(Vector3 translation) { position = position + translation; }
         public void Translate(Vector3 translation, Space relativeTo) { position = position + translation; }
