@@ -72,10 +72,10 @@ public class AccountTests
         second.Restore("player1", "secret1");
         second.Do("tap ScreenB1Script OnMainStoryClick screenB1", "back");
         Assert.Equal(4, (int)Stored(server, "player1", "secret1")["heart"]);
-        // Only the pull tells device-1: its Firebase node is set back so the listener does not wipe the save first.
-        server.Send("/firebase/WONDER_LAND/devices/device-1", "{\"needCleanData\":false}");
         first = new Device(server, "device-1", first.Data);
-        Assert.Equal("", (string)first.Save["uid"]);
-        Assert.Equal("", (string)first.Save["accessToken"]);
+        Assert.True(string.IsNullOrEmpty((string)first.Save["uid"]));
+        Assert.True(string.IsNullOrEmpty((string)first.Save["accessToken"]));
+        Assert.Equal(4, (int)Stored(server, "player1", "secret1")["heart"]);
+        Assert.NotEqual("true", server.Get("/firebase/WONDER_LAND/devices/device-2/needCleanData"));
     }
 }

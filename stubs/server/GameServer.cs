@@ -75,6 +75,11 @@ public static class GameServer
                 var account = ByToken(accounts, request);
                 if (account == null) return Error(401, "認証に失敗しました。");
                 string deviceId = (string)body["deviceId"];
+                // A device told that its data went to another device pushes again only after clearing it.
+                if ((bool?)Get(firebase, "WONDER_LAND/devices/" + deviceId + "/needCleanData") == true)
+                {
+                    return Error(403, "データは別の端末に移行されています。");
+                }
                 if (account.holder != null && account.holder != deviceId)
                 {
                     Put(firebase, "WONDER_LAND/devices/" + account.holder, new JsonObject { ["needCleanData"] = true });
@@ -208,9 +213,7 @@ public static class GameServer
         {
             lock (gate)
             {
-                JsonNode node = firebase;
-                foreach (string key in Keys(path)) node = node is JsonObject o && o.TryGetPropertyValue(key, out var child) ? child : null;
-                return Json(node);
+                return Json(Get(firebase, path));
             }
         });
         app.MapPut("/firebase/{**path}", async (HttpRequest request, string path) =>
@@ -384,6 +387,13 @@ public static class GameServer
     }
 
     static string[] Keys(string path) => (path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries);
+
+    static JsonNode Get(JsonObject root, string path)
+    {
+        JsonNode node = root;
+        foreach (string key in Keys(path)) node = node is JsonObject o && o.TryGetPropertyValue(key, out var child) ? child : null;
+        return node;
+    }
 
     // Replaces the node at path (creating the objects above it); a null value removes it.
     static void Put(JsonObject root, string path, JsonNode value)
