@@ -98,6 +98,10 @@ public static class SceneBuilder
             e.title.gameObject.AddComponent<Button>();
             e.content = (Text)Make(typeof(Text), e.gameObject, "content");
             e.content.gameObject.AddComponent<Button>();
+            // Show hides only the checkbox image when a message has none: the don't-show-again buttons sit inside it.
+            e.checkboxImage = (Image)Make(typeof(Image), e.gameObject, "checkboxImage");
+            e.checkedButton = (Button)Make(typeof(Button), e.checkboxImage.gameObject, "checkedButton");
+            e.noneCheckedButton = (Button)Make(typeof(Button), e.checkboxImage.gameObject, "noneCheckedButton");
         }
 
         // D1b: each choice text is its button's label.

@@ -227,8 +227,10 @@ public class ScreenD1aScript : ScreenBaseScript
         {
             UserData.instance.MarkReadedSideStory(story.sideStoryId);
         }
-        else if (story.episodeId == Constants.MAX_EPISODE && story.identification == Constants.MAX_STORY_IN_EPISODE)
+        else if (story.episodeId == Constants.MAX_EPISODE && story.identification == Constants.MAX_STORY_IN_EPISODE
+            && UserData.instance.currentEpisodeId == Constants.MAX_EPISODE && UserData.instance.currentStoryId == Constants.MAX_STORY_IN_EPISODE)
         {
+            // Only the player's current story, where ScreenB1Script stops the progress: a re-read from the album changes nothing.
             UserData.instance.SetIsReadingMainStoryDoneAll(true);
             GameState.instance.UnlockEndingStory();
         }

@@ -52,7 +52,9 @@ public class HomeTests
         Assert.Contains("[screenB1e2]", second);
         Assert.Contains("メンテナンスのお知らせ", second);
         Assert.Contains("ご迷惑をおかけします。", phone.Do("click content", "print"));
-        Assert.Contains("opened: https://example.com/", phone.Do("click closeButton", "click okButton", "click linkButton"));
+        // The last one has no checkbox, so no don't-show-again button.
+        Assert.DoesNotContain("CheckedButton", phone.Do("click closeButton", "click okButton", "print"));
+        Assert.Contains("opened: https://example.com/", phone.Do("click linkButton"));
         Assert.DoesNotContain("[screenB1e", phone.Do("click okButton", "print"));
         var ads = File.ReadAllLines(Path.Combine(phone.Data, "log.txt")).Where(l => l.StartsWith("Ads stand-in: banner")).ToList();
         Assert.Contains("Ads stand-in: banner hidden", ads);

@@ -73,5 +73,8 @@ public class StoryTests
         Assert.Equal(0, (int)save["heart"]);
         Assert.Equal(2, (int)save["currentStoryId"]);
         Assert.True((bool)save["isReadingMainStoryAgain"]);
+        // Re-reading the last story from the album changes no progress.
+        phone.Do("back", "tap ScreenB1Script OnAlbumStoryClick", "tap ScreenC1Script OnMainStoryClicked", "click EpisodeButton#5", "click 第5章 第50話", TAP, TAP, "click 左の道へ行く", TAP, TAP, TAP);
+        Assert.False((bool)phone.Save["isReadingMainStoryDoneAll"]);
     }
 }
