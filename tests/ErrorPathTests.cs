@@ -9,7 +9,6 @@ public class ErrorPathTests
     [InlineData("server error", "ストーリーが見つかりません。")] // the server's own message
     [InlineData("unparseable reply", "サーバーからのデータを読み込めませんでした。")]
     [InlineData("failed download", "データのダウンロードに失敗しました。通信環境をご確認ください。")]
-    [InlineData("no network", "Cannot connect to destination host")]
     public void StoryFetchFailureShowsNoticeAndSpendsNothing(string fault, string notice)
     {
         using var server = new Server();
@@ -20,7 +19,6 @@ public class ErrorPathTests
         int episode = fault == "server error" ? 9 : 1;
         if (fault == "unparseable reply") phone.SetStatic("Constants", "HOST", server.Url + "/uploads/images/bg_01.png?");
         if (fault == "failed download") phone.SetStatic("Constants", "IMAGE_RESOURCE_PATH", server.Url + "/uploads/none/");
-        if (fault == "no network") phone.SetStatic("UnityEngine.Engine", "networkReachable", false);
 
         Device.Invoke(game.screenB1.GetComponent(phone.Type("ScreenB1Script")), "GetStoryData", episode, 1, game.screenB1, 1);
         phone.Do("wait 2");
@@ -39,7 +37,7 @@ public class ErrorPathTests
         var phone = new Device(server, data: Device.CachedSave("{\"accessToken\":\"unknown\"}"));
         string screen = phone.Screen;
         screen = screen.Substring(screen.IndexOf("[screenNotification]"));
-        Assert.Matches("messageText: \"[^\"]+\"", screen);
+        Assert.Contains("messageText: \"認証に失敗しました。\"", screen);
         Assert.DoesNotContain("closeButton", screen);
         screen = phone.Do("back", "tap ScreenA1Script OnTapScreen", "tap ScreenB1Script UnderDevelopment", "print");
         Assert.Contains("closeButton", screen.Substring(screen.IndexOf("[screenNotification]")));

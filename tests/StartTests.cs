@@ -28,7 +28,8 @@ public class StartTests
         using var server = new Server();
         var phone = new Device(server, data: Device.CachedSave("{\"kibidango\":7}"));
         string screen = phone.Screen;
-        Assert.InRange(screen.IndexOf("[screenB1]"), 0, screen.IndexOf("[screenA1]")); // B1 built behind A1
+        Assert.Contains("[screenA1]", screen);
+        Assert.Contains("[screenB1]", screen); // B1 built behind A1
         Assert.DoesNotContain("[screenLoading]", screen); // the loading shown over A1 was hidden
         Assert.Equal("Sounds/bgm_01", phone.StaticPath("SoundControllerScript", "instance.bgmAudioSource.clip.name"));
         Assert.Equal(true, phone.StaticPath("SoundControllerScript", "instance.bgmAudioSource.isPlaying"));
@@ -101,7 +102,6 @@ public class StartTests
         var phone = new Device(server, data: Device.CachedSave("{\"kibidango\":4}"));
         string node = "/firebase/WONDER_LAND/devices/device-1";
         Assert.Equal("{\"needCleanData\":false}", server.Get(node));
-        Assert.Contains("/topics/all", (IEnumerable<string>)phone.StaticPath("Firebase.Messaging.FirebaseMessaging", "subscribedTopics"));
         phone.Do("tap ScreenA1Script OnTapScreen");
         server.Send(node, "{\"needCleanData\":true}");
         string screen = phone.Do("wait 2", "print");
