@@ -24,6 +24,7 @@ public static class SceneBuilder
         var camera = Root("Main Camera").AddComponent<Camera>();
         Fill(Root("SoundController").AddComponent<SoundControllerScript>());
         canvas = Root("Canvas");
+        canvas.AddComponent<Canvas>();
         var scaler = canvas.AddComponent<CanvasScaler>();
         scaler.referenceResolution = new Vector2(1080, 1920);
         canvas.AddComponent<MainCanvasScript>().canvasScaler = scaler;

@@ -159,7 +159,6 @@ public static class Start
         var field = Active<InputField>().LastOrDefault(f => f.name == fieldName);
         if (field == null) { w.WriteLine("no active input field " + fieldName); return; }
         field.text = text;
-        field.onValueChanged.Invoke(text);
         field.onEndEdit.Invoke(text);
     }
 

@@ -30,15 +30,28 @@ public class AdmobController
         }
         bannerView = new BannerView(BANNER_ID, AdSize.SmartBanner, AdPosition.Bottom);
         bannerView.LoadAd(new AdRequest.Builder().Build());
-        if (isBannerShown) bannerView.Show(); else bannerView.Hide();
+        if (isBannerShown)
+        {
+            bannerView.Show();
+        }
+        else
+        {
+            bannerView.Hide();
+        }
 
         rewardBasedVideo = RewardBasedVideoAd.Instance;
         rewardBasedVideo.OnAdRewarded += (sender, reward) => {
             isRewarded = true;
-            if (onRewarded != null) onRewarded(reward.Type + " " + reward.Amount);
+            if (onRewarded != null)
+            {
+                onRewarded(reward.Type + " " + reward.Amount);
+            }
         };
         rewardBasedVideo.OnAdClosed += (sender, args) => {
-            if (!isRewarded && onCloseWithoutRewarded != null) onCloseWithoutRewarded("closed");
+            if (!isRewarded && onCloseWithoutRewarded != null)
+            {
+                onCloseWithoutRewarded("closed");
+            }
             LoadRewardBasedVideo();
         };
         LoadRewardBasedVideo();
@@ -52,13 +65,19 @@ public class AdmobController
     public void ShowBanner()
     {
         isBannerShown = true;
-        if (bannerView != null) bannerView.Show();
+        if (bannerView != null)
+        {
+            bannerView.Show();
+        }
     }
 
     public void HideBanner()
     {
         isBannerShown = false;
-        if (bannerView != null) bannerView.Hide();
+        if (bannerView != null)
+        {
+            bannerView.Hide();
+        }
     }
 
     /// <summary>

@@ -15,6 +15,5 @@ public class Line
     public string character;
     public string effect;
     public string sound;
-    public string cgImage;
     public List<Choice> choices;
 }

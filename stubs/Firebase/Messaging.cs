@@ -1,7 +1,6 @@
-// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): topic subscriptions are only recorded
-// (FirebaseMessaging.subscribedTopics) and logged; no push service runs here, so no message arrives.
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): topic subscriptions are only logged;
+// no push service runs here, so no message arrives.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -19,8 +18,6 @@ namespace Firebase.Messaging
 
     public static class FirebaseMessaging
     {
-        public static List<string> subscribedTopics = new List<string>();
-
 #pragma warning disable 67
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 #pragma warning restore 67
@@ -28,7 +25,6 @@ namespace Firebase.Messaging
         public static Task SubscribeAsync(string topic)
         {
             Debug.Log("Firebase messaging stand-in: subscribed to " + topic);
-            subscribedTopics.Add(topic);
             return Task.CompletedTask;
         }
     }

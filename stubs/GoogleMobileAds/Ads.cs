@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api), as AdmobController uses it: a banner
-// that is shown or hidden (BannerView.isShowing tells which), and a reward video that loads at once,
+// that is shown or hidden (logged), and a reward video that loads at once,
 // and when shown reports its reward and closes. Events arrive on the frame loop (Engine.Post).
 using System;
 using UnityEngine;
@@ -19,25 +19,18 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
-        /// <summary>
-        /// Whether the banner is on screen (for the start and tests).
-        /// </summary>
-        public static bool isShowing;
-
         public BannerView(string adUnitId, AdSize size, AdPosition position) { }
 
         public void LoadAd(AdRequest request) { }
 
         public void Show()
         {
-            if (!isShowing) Debug.Log("Ads stand-in: banner shown");
-            isShowing = true;
+            Debug.Log("Ads stand-in: banner shown");
         }
 
         public void Hide()
         {
-            if (isShowing) Debug.Log("Ads stand-in: banner hidden");
-            isShowing = false;
+            Debug.Log("Ads stand-in: banner hidden");
         }
     }
 

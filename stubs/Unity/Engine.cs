@@ -188,12 +188,12 @@ namespace UnityEngine
             }
             bool active = b.gameObject.activeInHierarchy;
             if (!active) b.StopAllCoroutines();
-            if (active && b.enabled && !b.isOn)
+            if (active && !b.isOn)
             {
                 b.isOn = true;
                 Call(b, Messages(b).onEnable);
             }
-            else if (b.isOn && !(active && b.enabled))
+            else if (b.isOn && !active)
             {
                 b.isOn = false;
                 Call(b, Messages(b).onDisable);

@@ -9,7 +9,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
-    public enum Space { World, Self }
+    public enum Space { World }
 
     public class Object
     {
@@ -93,8 +93,6 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform) || type == typeof(RectTransform)) return transform;
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(r.type) == null) AddComponent(r.type);
             var c = (Component)Activator.CreateInstance(type, true);
             AddInternal(c);
             if (c is MonoBehaviour b)
@@ -143,13 +141,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public Type type;
-        public RequireComponent(Type type) { this.type = type; }
-    }
-
     public class Component : Object
     {
         [NonSerialized] internal GameObject go;
@@ -165,23 +156,7 @@ namespace UnityEngine
         public override string ToString() { return go.name + " (" + GetType().FullName + ")"; }
     }
 
-    public class Behaviour : Component
-    {
-        bool isEnabled = true;
-
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value) return;
-                isEnabled = value;
-                if (this is MonoBehaviour b && go.activeInHierarchy) Engine.RefreshBehaviour(b);
-            }
-        }
-
-        public bool isActiveAndEnabled { get { return isEnabled && go.activeInHierarchy; } }
-    }
+    public class Behaviour : Component { }
 
     // Message methods (Awake, OnEnable, Start, Update, OnDisable, OnDestroy) are found by name, as the engine does; see Engine.
     public class MonoBehaviour : Behaviour
@@ -214,22 +189,19 @@ namespace UnityEngine
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
         Vector3 localPos;
-        public Vector3 localEulerAngles;
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+        public Transform parent { get { return parentTransform; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
         public virtual Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 
-        // Positions add up along the parents (scale and rotation are kept but not applied).
+        // Positions add up along the parents (no scale or rotation).
         public Vector3 position
         {
             get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
             set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
         }
-
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -252,7 +224,7 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) { position = position + translation; }
         public void Translate(Vector3 translation, Space relativeTo) { position = position + translation; }
-        public void Rotate(Vector3 eulers) { localEulerAngles = localEulerAngles + eulers; }
+        public void Rotate(Vector3 eulers) { }
     }
 
     // A rect placed by anchors within its parent's rect, or by the parent's layout group when it has one (see LayoutGroup).
@@ -282,7 +254,7 @@ namespace UnityEngine
                     w = p.width * (anchorMax.x - anchorMin.x) + sizeDelta.x;
                     h = p.height * (anchorMax.y - anchorMin.y) + sizeDelta.y;
                     var fitter = go.GetComponent<UI.AspectRatioFitter>();
-                    if (fitter != null && fitter.enabled && fitter.aspectRatio > 0)
+                    if (fitter != null && fitter.aspectRatio > 0)
                     {
                         if (fitter.aspectMode == UI.AspectRatioFitter.AspectMode.WidthControlsHeight) h = w / fitter.aspectRatio;
                         if (fitter.aspectMode == UI.AspectRatioFitter.AspectMode.HeightControlsWidth) w = h * fitter.aspectRatio;
@@ -308,7 +280,7 @@ namespace UnityEngine
             {
                 if (isScreen) return new Vector3(Screen.width * pivot.x, Screen.height * pivot.y, z);
                 var group = parentTransform == null || !go.activeSelf ? null : parentTransform.go.GetComponent<UI.HorizontalOrVerticalLayoutGroup>();
-                if (group != null && group.enabled) return group.Place(this, z);
+                if (group != null) return group.Place(this, z);
                 return new Vector3(anchorPoint.x + anchoredPosition.x, anchorPoint.y + anchoredPosition.y, z);
             }
             set

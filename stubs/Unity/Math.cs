@@ -25,7 +25,6 @@ namespace UnityEngine
         public float x, y, z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; this.z = 0; }
 
         public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 
@@ -36,7 +35,7 @@ namespace UnityEngine
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
-    // Rotations only ever start at identity in the scripts; Transform keeps Euler angles.
+    // Rotations only ever start at identity in the scripts; Transform applies none.
     public struct Quaternion
     {
         public float x, y, z, w;
@@ -51,7 +50,6 @@ namespace UnityEngine
         public float r, g, b, a;
 
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
     }

@@ -59,8 +59,8 @@ namespace UnityEngine.Networking
         }
     }
 
-    // A failed connection (or Engine.networkReachable false): error set, isNetworkError, responseCode 0.
-    // An HTTP error status: error "HTTP/1.1 <code> <reason>", isHttpError, the body still in downloadHandler.
+    // A failed connection (or Engine.networkReachable false): error set, responseCode 0.
+    // An HTTP error status: error "HTTP/1.1 <code> <reason>", the body still in downloadHandler.
     public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient();
@@ -72,8 +72,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public bool isNetworkError { get; private set; }
-        public bool isHttpError { get; private set; }
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 
         public UnityWebRequest(string url, string method)
@@ -141,8 +139,6 @@ namespace UnityEngine.Networking
             {
                 responseCode = code;
                 error = failure;
-                isNetworkError = failure != null && code == 0;
-                isHttpError = code >= 400;
                 if (downloadHandler != null) downloadHandler.data = body;
                 isDone = true;
             });

@@ -6,14 +6,13 @@ using System.Threading;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
     public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, PaymentDeclined }
 
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
     }
 
     public class Product
@@ -63,7 +62,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.byId[id] = new Product { definition = new ProductDefinition { id = id, type = type } };
+            products.byId[id] = new Product { definition = new ProductDefinition { id = id } };
             return this;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine, UnityEngine.SceneManagement): Application, Screen, SystemInfo, PlayerPrefs, Debug,
+// Stand-in for the Unity engine (UnityEngine): Application, Screen, SystemInfo, PlayerPrefs, Debug,
 // JsonUtility, Resources and the assets (textures, sprites, audio, text), AudioSource, Animator and Camera.
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -236,7 +236,7 @@ namespace UnityEngine
             this.height = height;
         }
 
-        // Takes the size from a PNG or JPEG header; other data gives false and an 8x8 texture, as the engine does.
+        // Takes the size from a PNG header; other data gives false and an 8x8 texture, as the engine does.
         public bool LoadImage(byte[] data)
         {
             int w = 0, h = 0;
@@ -244,20 +244,6 @@ namespace UnityEngine
             {
                 w = BigEndian(data, 16, 4);
                 h = BigEndian(data, 20, 4);
-            }
-            else if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
-            {
-                for (int i = 2; i + 8 < data.Length && data[i] == 0xFF;)
-                {
-                    byte marker = data[i + 1];
-                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                    {
-                        h = BigEndian(data, i + 5, 2);
-                        w = BigEndian(data, i + 7, 2);
-                        break;
-                    }
-                    i += 2 + BigEndian(data, i + 2, 2);
-                }
             }
             bool ok = w > 0 && h > 0;
             width = ok ? w : 8;
@@ -276,11 +262,10 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect };
+            return new Sprite { rect = rect };
         }
     }
 
@@ -332,13 +317,7 @@ namespace UnityEngine
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
-        // The first enabled camera on an active object.
-        public static Camera main { get { return all.FirstOrDefault(c => c != null && c.isActiveAndEnabled); } }
+        // The first camera on an active object.
+        public static Camera main { get { return all.FirstOrDefault(c => c != null && c.gameObject.activeInHierarchy); } }
     }
-}
-
-namespace UnityEngine.SceneManagement
-{
-    // The game has one scene and loads no other; the scripts only name this namespace.
-    public static class SceneManager { }
 }

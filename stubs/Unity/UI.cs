@@ -8,26 +8,10 @@ namespace UnityEngine
     // On a root object: the screen (see RectTransform).
     public sealed class Canvas : Behaviour { }
 
+    // Nothing is drawn, so alpha is not kept.
     public sealed class CanvasRenderer
     {
-        float from = 1, to = 1;
-        double start, duration;
-
-        public void SetAlpha(float alpha) { from = to = alpha; duration = 0; }
-
-        public float GetAlpha()
-        {
-            double k = duration <= 0 ? 1 : (Engine.time - start) / duration;
-            return k >= 1 ? to : from + (to - from) * (float)k;
-        }
-
-        internal void Fade(float alpha, float seconds)
-        {
-            from = GetAlpha();
-            to = alpha;
-            start = Engine.time;
-            duration = seconds;
-        }
+        public void SetAlpha(float alpha) { }
     }
 }
 
@@ -52,7 +36,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (var call in listeners.ToArray()) call(arg0); }
     }
 }
@@ -93,8 +76,7 @@ namespace UnityEngine.UI
 
         public CanvasRenderer canvasRenderer { get { return renderer ?? (renderer = new CanvasRenderer()); } }
 
-        // Fades canvasRenderer's alpha to `alpha` over `duration` seconds of game time.
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.Fade(alpha, duration); }
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
     }
 
     public class Image : Graphic
@@ -135,15 +117,13 @@ namespace UnityEngine.UI
     // Setting text does not raise the events; whoever types (the start) invokes them.
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
 
         public string text = string.Empty;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
     }
 
-    // Normalized positions come from the world rects of content and viewport (the ScrollRect's own rect when viewport is null):
+    // Normalized positions come from the world rects of content and the ScrollRect's own rect:
     // 0 = content's left (bottom) edge on the view's, 1 = its right (top) edge on the view's. Setting one moves content and
     // raises onValueChanged.
     public class ScrollRect : MonoBehaviour
@@ -151,7 +131,6 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
-        public RectTransform viewport;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
         public float horizontalNormalizedPosition { get { return Get(0); } set { Set(0, value); } }
@@ -169,7 +148,7 @@ namespace UnityEngine.UI
         float Get(int axis)
         {
             if (content == null) return 0;
-            Bounds(viewport != null ? viewport : (RectTransform)transform, axis, out float viewMin, out float viewSize);
+            Bounds((RectTransform)transform, axis, out float viewMin, out float viewSize);
             Bounds(content, axis, out float contentMin, out float contentSize);
             float hidden = contentSize - viewSize;
             if (hidden <= 0) return viewMin > contentMin ? 1 : 0;
@@ -179,7 +158,7 @@ namespace UnityEngine.UI
         void Set(int axis, float value)
         {
             if (content == null) return;
-            Bounds(viewport != null ? viewport : (RectTransform)transform, axis, out float viewMin, out float viewSize);
+            Bounds((RectTransform)transform, axis, out float viewMin, out float viewSize);
             Bounds(content, axis, out float contentMin, out float contentSize);
             float move = viewMin - value * (contentSize - viewSize) - contentMin;
             content.position = content.position + (axis == 0 ? new Vector3(move, 0, 0) : new Vector3(0, move, 0));
@@ -232,13 +211,12 @@ namespace UnityEngine.UI
     // Sets the rect's height from its width (WidthControlsHeight) or its width from its height (HeightControlsWidth).
     public class AspectRatioFitter : MonoBehaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth }
 
         public AspectMode aspectMode;
         public float aspectRatio = 1;
     }
 
-    [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : MonoBehaviour
     {
         public Vector2 referenceResolution = new Vector2(800, 600);

@@ -131,7 +131,7 @@ public static class GameServer
         {
             string path = Path.Combine(Dir, "uploads", kind, name);
             if ((kind != "images" && kind != "sounds") || !File.Exists(path)) return Error(404, "ファイルが見つかりません。");
-            string type = name.EndsWith(".png") ? "image/png" : name.EndsWith(".jpg") ? "image/jpeg" : "audio/mpeg";
+            string type = name.EndsWith(".png") ? "image/png" : "audio/mpeg";
             return Results.File(path, type);
         });
 
