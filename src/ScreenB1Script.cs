@@ -646,7 +646,7 @@ public class ScreenB1Script : ScreenBaseScript
     /// </summary>
     private void SaveCurrentStoryEpisode(Story story)
     {
-        if (UserData.instance.currentStoryId == story.identification)
+        if (UserData.instance.currentEpisodeId == story.episodeId && UserData.instance.currentStoryId == story.identification)
         {
             UserData.instance.currentStoryId++;
             // Past the last story, progress moves to the next episode's first story. Past the last

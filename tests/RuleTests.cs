@@ -188,12 +188,12 @@ public class ScreenRuleTests : IClassFixture<Home>
     static string J(bool value) => value ? "true" : "false";
 
     [Theory]
-    [InlineData(1, 50, 50, 2, 1)] // rolls over to the next episode
-    [InlineData(2, 10, 3, 2, 10)] // an older story moves nothing
-    public void SaveCurrentStoryEpisode(int episode, int current, int read, int episodeAfter, int currentAfter)
+    [InlineData(1, 50, 1, 50, 2, 1)] // rolls over to the next episode
+    [InlineData(2, 10, 1, 10, 2, 10)] // the same story of an older episode moves nothing
+    public void SaveCurrentStoryEpisode(int episode, int current, int readEpisode, int read, int episodeAfter, int currentAfter)
     {
         Progress(episode, current);
-        Device.Invoke(B1, "SaveCurrentStoryEpisode", phone.Json("Story", $"{{\"_id\":{read},\"episodeId\":{episode}}}"));
+        Device.Invoke(B1, "SaveCurrentStoryEpisode", phone.Json("Story", $"{{\"_id\":{read},\"episodeId\":{readEpisode}}}"));
         Assert.Equal((episodeAfter, currentAfter), ((int)User.currentEpisodeId, (int)User.currentStoryId));
     }
 
