@@ -309,15 +309,11 @@ public static class GameServer
     static JsonObject SideStory(JsonObject sideStory)
     {
         var prologue = Lines(sideStory["prologueLines"]);
-        var lines = Lines(sideStory["lines"]);
         sideStory["prologueLines"] = prologue;
-        sideStory["lines"] = lines;
-        var metaData = new JsonObject();
-        sideStory["imageResources"] = Resources(lines, false, metaData);
-        sideStory["soundResources"] = Resources(lines, true, metaData);
+        AddLinesAndResources(sideStory, Lines(sideStory["lines"]));
+        var metaData = sideStory["filesMetaData"].AsObject();
         sideStory["prologueImageResources"] = Resources(prologue, false, metaData);
         sideStory["prologueSoundResources"] = Resources(prologue, true, metaData);
-        sideStory["filesMetaData"] = metaData;
         return sideStory;
     }
 
