@@ -5,7 +5,7 @@ using DG.Tweening;
 
 /// <summary>
 /// Banner in a scrolling strip. Once its right edge leaves the screen on the left, it spawns one
-/// copy of itself so the strip keeps filling.
+/// copy of itself so the strip keeps filling, and is destroyed.
 /// </summary>
 public class EventBannerScript : MonoBehaviour
 {
@@ -60,6 +60,11 @@ public class EventBannerScript : MonoBehaviour
             // The clone starts with isOutOfScreen false, because instance fields are not
             // serialized. It gets the same parent and click action.
             Clone();
+
+            // The banner that left the screen is destroyed, and the strip moves right by its width
+            // and the spacing, so the banners still on the screen keep their places.
+            ((RectTransform)parentTransform).anchoredPosition += new Vector2(rectTransform.rect.width + parentTransform.GetComponent<HorizontalLayoutGroup>().spacing, 0);
+            Destroy(this.gameObject);
         }
     }
 

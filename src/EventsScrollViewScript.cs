@@ -49,7 +49,10 @@ public class EventsScrollViewScript : MonoBehaviour
             Destroy(eventButton.gameObject);      
         }
 
-        
+        foreach (Button eventButton in container.transform.GetComponentsInChildren<Button>())
+        {
+            Destroy(eventButton.gameObject);
+        }
 
         // Two or more banners go into the scrolling layout group; exactly one goes into the fixed
         // container, centred.

@@ -76,9 +76,11 @@ public class ImageTabContentScript : MonoBehaviour
         if (updatedFiles.Count > 0) {
             new FileHelper().DownloadFiles(updatedFileUrls, GameControllerScript.instance, (isSuccess, message) =>
             {
+                GameControllerScript.instance.HideLoadingScreen();
                 RenderImages();
             });
         } else {
+            GameControllerScript.instance.HideLoadingScreen();
             RenderImages();
         }
     }

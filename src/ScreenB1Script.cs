@@ -375,8 +375,8 @@ public class ScreenB1Script : ScreenBaseScript
     }
 
     /// <summary>
-    /// The heart is spent after the reader screen is opened, so earlier failures cost nothing. The
-    /// heart display is then redrawn with the new values.
+    /// The heart is spent and progress moves on after the reader screen is opened, so earlier
+    /// failures cost nothing. The heart display is then redrawn with the new values.
     /// </summary>
     private void GoToScreenD1a(Story story, GameObject previousScreen, int requiredHeart)
     {
@@ -384,6 +384,7 @@ public class ScreenB1Script : ScreenBaseScript
 
         UserData.instance.UseHeart(requiredHeart);
         HeartContainerScript.instance.RenderHearts(UserData.instance.heart, UserData.instance.heartLeft);
+        RefreshStoryImage(story);
     }
 
     /// <summary>
@@ -620,8 +621,6 @@ public class ScreenB1Script : ScreenBaseScript
                 if (UserData.instance.heart >= requiredHeart)
                 {
                     ReadStory(story, previousScreen, requiredHeart);
-                    // Progress moves to the next story as soon as reading is requested.
-                    RefreshStoryImage(story);
                 }
                 else
                 {
@@ -690,7 +689,6 @@ public class ScreenB1Script : ScreenBaseScript
             if (UserData.instance.heart >= requiredHeart)
             {
                 ReadStory(story, previousScreen, requiredHeart);
-                RefreshStoryImage(story);
             }
             else
             {
@@ -1051,13 +1049,13 @@ public class ScreenB1Script : ScreenBaseScript
             // Uses the same 1-based ids as OnMainStoryClick. The sound button is visible only for
             // voice stories.
             var story = GameState.instance.mainStory.episodes[episodeId - 1].stories[storyId - 1];
-            storySoundButton.gameObject.SetActive(story.isVoice);
+            storySoundButton.gameObject.SetActive(story != null && story.isVoice);
 
             var isReadingMainStoryDoneAll = UserData.instance.IsReadingMainStoryDoneAll();
             var isReadingEndingStoryDoneAll = UserData.instance.isReadingNormalEndingStoryDoneAll || UserData.instance.isReadingSpecialEndingStoryDoneAll;
             var isReadingMainStoryAgain = UserData.instance.IsReadingMainStoryAgain();
 
-            if (story.isVoice || isReadingMainStoryDoneAll)
+            if ((story != null && story.isVoice) || isReadingMainStoryDoneAll)
             {
                 heartRequiredText.text = MAX_HEART_REQUIRED + string.Empty;
             }

@@ -58,7 +58,7 @@ public class ScreenB1e1Script : MonoBehaviour{
 			return;
 		}
 		Debug.Log ("OnBack");
-		Hide ();
+		OnOkButtonClicked ();
 	}
 
 	/// <summary>
@@ -244,7 +244,7 @@ public class ScreenB1e1Script : MonoBehaviour{
 	}
 
 	/// <summary>
-	/// Each click writes the block mark to UserData at once. It is saved only on OK.
+	/// Each click writes the block mark to UserData at once. It is saved on OK (or back).
 	/// </summary>
 	private void OnDoNotShowAgainClick()
 	{

@@ -129,13 +129,13 @@ public class ScreenC5C6Script : ScreenC2C3Script
         // Unlocked images are requested up to the last line read in this side story.
         SideStory.instance.GetCGImagesByLine(GameControllerScript.instance, sideStory._id, normalEndingLineId, (HttpError httpError, List<string> CGImages) =>
         {
+            imagesC5C6.Clear();
             if (httpError != null)
             {
                 GameControllerScript.instance.ShowNotificationScreen(httpError.message);
             }
             else
             {
-                imagesC5C6.Clear();
                 foreach (string url in CGImages)
                 {
                     if (!String.IsNullOrEmpty(url.Trim()))

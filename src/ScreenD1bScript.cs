@@ -69,7 +69,7 @@ public class ScreenD1bScript : ScreenBaseScript
 
     private void SetInteractableSelectedChoiceOfThisLine(Button button, Choice choice)
     {
-        var isThisLineSelectecChoice = UserData.instance.IsThisLineSelectecChoice(choice.lineId);
+        var isThisLineSelectecChoice = choice != null && UserData.instance.IsThisLineSelectecChoice(choice.lineId);
         if (isThisLineSelectecChoice)
         {
             var lineIdSelected = UserData.instance.GetChoiceSelectedOfLine(choice.lineId);
@@ -84,7 +84,7 @@ public class ScreenD1bScript : ScreenBaseScript
         }
         else
         {
-            button.interactable = true;
+            button.interactable = choice != null;
         }
     }
 

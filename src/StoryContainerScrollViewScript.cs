@@ -52,6 +52,7 @@ public class StoryContainerScrollViewScript : MonoBehaviour
         {
             Destroy(button.gameObject);
         }
+        storyImages.Clear();
 
         //clear all horizontal layout groups
         HorizontalLayoutGroup[] horizontalLayoutGroups = content.transform.GetComponentsInChildren<HorizontalLayoutGroup>();

@@ -403,12 +403,11 @@ public class UserData
             kibidangoLeft = kibidangoLeft + 2;
         }
 
-        // Converts only on exactly 3 thirds. Example: 2 + 2 = 4 stays in kibidangoLeft and is not
-        // converted here.
-        if (kibidangoLeft == 3)
+        // Three thirds make a kibidango. Example: 2 + 2 = 4 gives kibidango +1 and leaves 1.
+        if (kibidangoLeft >= 3)
         {
             kibidango = kibidango + 1;
-            kibidangoLeft = 0;
+            kibidangoLeft = kibidangoLeft - 3;
         }
 
         SaveAsJson();

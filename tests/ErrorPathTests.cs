@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// A story fetch that fails in each way a request can fail: a notice, no spinner left, no reader, nothing spent.
+/// A story fetch that fails in each way a request can fail: a notice, no spinner left, no reader, nothing spent, no progress.
 /// </summary>
 public class ErrorPathTests
 {
@@ -16,12 +16,11 @@ public class ErrorPathTests
         phone.Do("tap ScreenA1Script OnTapScreen");
         var game = phone.Game;
         game.screenNotification.SetActive(false);
-        int episode = fault == "server error" ? 9 : 1;
+        if (fault == "server error") phone.Instance("GameState").mainStory.episodes[0].stories[0].identification = 99;
         if (fault == "unparseable reply") phone.SetStatic("Constants", "HOST", server.Url + "/uploads/images/bg_01.png?");
         if (fault == "failed download") phone.SetStatic("Constants", "IMAGE_RESOURCE_PATH", server.Url + "/uploads/none/");
 
-        Device.Invoke(game.screenB1.GetComponent(phone.Type("ScreenB1Script")), "GetStoryData", episode, 1, game.screenB1, 1);
-        phone.Do("wait 2");
+        phone.Do("tap ScreenB1Script OnMainStoryClick", "wait 2");
 
         Assert.True((bool)game.screenNotification.activeSelf);
         Assert.Equal(notice, (string)phone.Script("screenNotification", "ScreenNotificationScript").messageText.text);

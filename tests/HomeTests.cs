@@ -31,11 +31,17 @@ public class HomeTests
     {
         using var server = new Server();
         var phone = StoryTests.BootWithSave(server, "\"heart\":5");
-        // The server's two banners, doubled; the first is cloned once it has scrolled off the screen.
+        // The server's two banners, doubled; the first is cloned once it has scrolled off the screen, and goes.
         Assert.Equal(4, Regex.Matches(phone.Do("tap ScreenA1Script OnTapScreen", "print"), "EventBannerButton").Count);
-        Assert.Equal(5, Regex.Matches(phone.Do("wait 15", "print"), "EventBannerButton").Count);
-        Assert.Contains("opened: https://example.com/", phone.Do("click EventBannerButton#2"));
-        Assert.Contains("[screenE2a]", phone.Do("click EventBannerButton#1", "print"));
+        var second = phone.Components((object)phone.Instance("EventsScrollViewScript").content, "EventBannerScript").ElementAt(1).GetComponent(phone.Type("UnityEngine.RectTransform"));
+        float x = (float)second.position.x;
+        string strip = phone.Do("wait 15", "print");
+        Assert.Equal(4, Regex.Matches(strip, "EventBannerButton").Count);
+        Assert.Contains("EventBannerButton(Clone)(Clone)", strip);
+        // The banners left on the screen only scroll on (50 a second).
+        Assert.Equal(x - 750, (float)second.position.x, 0);
+        Assert.Contains("opened: https://example.com/", phone.Do("click EventBannerButton#1"));
+        Assert.Contains("[screenE2a]", phone.Do("click EventBannerButton#2", "print"));
     }
 
     [Fact]

@@ -30,6 +30,7 @@ public class UserDataRuleTests
 
     [Theory]
     [InlineData(4, 1, 2f / 3, 5, 0)]
+    [InlineData(0, 2, 2f / 3, 1, 1)] // 2 + 2 thirds: a kibidango, 1 third left
     [InlineData(0, 1, 0.5f, 0, 1)] // other amounts add nothing
     public void BonusKibodango(int kibidango, int kibidangoLeft, float bonus, int kibidangoAfter, int kibidangoLeftAfter)
     {
@@ -198,12 +199,17 @@ public class ScreenRuleTests : IClassFixture<Home>
     }
 
     [Theory]
-    [InlineData(1, false, false, false, "1")]
-    [InlineData(5, false, true, false, "0")]
-    public void HeartText(int story, bool doneAll, bool again, bool endingDone, string text)
+    [InlineData(1, false, false, false, false, "1")]
+    [InlineData(5, false, true, false, false, "0")]
+    [InlineData(5, false, false, false, true, "1")] // a slot the cached main story leaves empty
+    public void HeartText(int story, bool doneAll, bool again, bool endingDone, bool emptySlot, string text)
     {
         Progress(1, story, again, doneAll, endingDone);
-        Device.Invoke(B1, "RenderHeartRequired");
+        var stories = phone.Instance("GameState").mainStory.episodes[0].stories;
+        var kept = stories[story - 1];
+        if (emptySlot) stories[story - 1] = null;
+        try { Device.Invoke(B1, "RenderHeartRequired"); }
+        finally { stories[story - 1] = kept; }
         Assert.Equal(text, (string)B1.heartRequiredText.text);
     }
 
@@ -323,6 +329,16 @@ public class ScreenRuleTests : IClassFixture<Home>
         Device.Invoke(B1, "CheckIfFileUpdatedOnServer", phone.Json("Story", "{\"filesMetaData\":" + meta + "}"), phone.Data + "/" + name, name, urls, "url/" + name);
         Assert.Equal(updated, urls.Contains("url/" + name));
         Assert.Equal(updated, (bool)phone.Instance("GameState").storyResourceUpdatedOnServer.Contains(name));
+    }
+
+    [Fact]
+    public void EmptyChoiceSlotCannotBeChosen()
+    {
+        var choices = phone.Json(typeof(List<>).MakeGenericType(phone.Type("Choice")), "[{\"_id\":1,\"lineId\":9,\"content\":\"a\"},{\"_id\":2,\"lineId\":9,\"content\":\"b\"},null]");
+        phone.Game.GoToScreenD1b(choices, (Action<int>)(_ => { }));
+        var d1b = phone.Script("screenD1b", "ScreenD1bScript");
+        Assert.Equal((true, false, ""), ((bool)d1b.buttonChoice2.interactable, (bool)d1b.buttonChoice3.interactable, (string)d1b.textChoice3.text));
+        phone.Game.screenD1b.SetActive(false);
     }
 
     [Theory]
