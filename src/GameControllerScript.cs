@@ -292,8 +292,8 @@ public class GameControllerScript : MonoBehaviour
                 {
                     FirebaseDataObject firebaseDataObject = new FirebaseDataObject(false);
                     string jsonData = JsonUtility.ToJson(firebaseDataObject);
-                    FirebaseManager.instance.Save(path, jsonData, (FirebaseQueryStatus firebaseQueryStatus1) => {
-                        if (firebaseQueryStatus1 == FirebaseQueryStatus.Faulted)
+                    FirebaseManager.instance.Save(path, jsonData, (FirebaseQueryStatus status) => {
+                        if (status == FirebaseQueryStatus.Faulted)
                         {
                             Debug.Log("Save Faulted");
                         }
@@ -318,15 +318,15 @@ public class GameControllerScript : MonoBehaviour
     /// </summary>
     private void FirebaseSetOnEvent(string path)
     {
-        FirebaseManager.instance.OnValueChanged(path, (FirebaseQueryStatus firebaseQueryStatus2, string json1) => {
-            if (firebaseQueryStatus2 == FirebaseQueryStatus.Faulted)
+        FirebaseManager.instance.OnValueChanged(path, (FirebaseQueryStatus firebaseQueryStatus, string json) => {
+            if (firebaseQueryStatus == FirebaseQueryStatus.Faulted)
             {
                 Debug.Log("FirebaseSetOnEvent Faulted");
             }
             else
             {
-                Debug.Log("FirebaseSetOnEvent json1: " + json1);
-                FirebaseDataObject firebaseDataObject = JsonUtility.FromJson<FirebaseDataObject>(json1);
+                Debug.Log("FirebaseSetOnEvent json: " + json);
+                FirebaseDataObject firebaseDataObject = JsonUtility.FromJson<FirebaseDataObject>(json);
                 // The first ValueChanged event brings the current value, so a flag set while the
                 // app was closed is handled at start.
                 if (firebaseDataObject.needCleanData)
@@ -336,8 +336,8 @@ public class GameControllerScript : MonoBehaviour
                     GameControllerScript.instance.GoToScreenA1();
                     GameControllerScript.instance.ShowNotificationScreen(MyI18n.instance.__(MyI18n.SYNCHRONIZED_TO_ORHER_DEVICE));
 
-                    FirebaseDataObject firebaseDataObject1 = new FirebaseDataObject(false);
-                    string jsonData = JsonUtility.ToJson(firebaseDataObject1);
+                    FirebaseDataObject cleanedDataObject = new FirebaseDataObject(false);
+                    string jsonData = JsonUtility.ToJson(cleanedDataObject);
                     FirebaseManager.instance.Save(path, jsonData, (FirebaseQueryStatus status) => {
                         if (status == FirebaseQueryStatus.Faulted)
                         {

@@ -156,22 +156,21 @@ public class StoryTabContentScript : MonoBehaviour
     private void RenderEndingStoryButton()
     {
         GameObject prefab = Resources.Load("Prefabs/C2C3/StoryTab/EndingStoryButton") as GameObject;
-        GameObject endingStoryButtonInstant = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
-        EndingStoryButtonScript endingStoryButtonScript = endingStoryButtonInstant.GetComponent<EndingStoryButtonScript>();
-        endingStoryButtonInstant.transform.SetParent(verticalLayoutGroup.transform, false);
+        GameObject normalEndingStoryButtonInstant = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
+        EndingStoryButtonScript normalEndingStoryButtonScript = normalEndingStoryButtonInstant.GetComponent<EndingStoryButtonScript>();
+        normalEndingStoryButtonInstant.transform.SetParent(verticalLayoutGroup.transform, false);
 
-        endingStoryButtonScript.SetType(EndingStoryButtonScript.ENDING_NORMAL);
-        endingStoryButtonScript.SetLock(true);
-        this.normalEndingStoryButton = endingStoryButtonInstant;
+        normalEndingStoryButtonScript.SetType(EndingStoryButtonScript.ENDING_NORMAL);
+        normalEndingStoryButtonScript.SetLock(true);
+        this.normalEndingStoryButton = normalEndingStoryButtonInstant;
 
-        GameObject prefab2 = Resources.Load("Prefabs/C2C3/StoryTab/EndingStoryButton") as GameObject;
-        GameObject endingStoryButtonInstant2 = Instantiate(prefab2, new Vector3(0, 0, 0), Quaternion.identity);
-        endingStoryButtonInstant2.transform.SetParent(verticalLayoutGroup.transform, false);
-        EndingStoryButtonScript endingStoryButtonScript2 = endingStoryButtonInstant2.GetComponent<EndingStoryButtonScript>();
+        GameObject specialEndingStoryButtonInstant = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
+        specialEndingStoryButtonInstant.transform.SetParent(verticalLayoutGroup.transform, false);
+        EndingStoryButtonScript specialEndingStoryButtonScript = specialEndingStoryButtonInstant.GetComponent<EndingStoryButtonScript>();
 
-        endingStoryButtonScript2.SetType(EndingStoryButtonScript.ENDING_SPECIAL);
-        endingStoryButtonScript2.SetLock(true);
-        this.specialEndingStoryButton = endingStoryButtonInstant2;
+        specialEndingStoryButtonScript.SetType(EndingStoryButtonScript.ENDING_SPECIAL);
+        specialEndingStoryButtonScript.SetLock(true);
+        this.specialEndingStoryButton = specialEndingStoryButtonInstant;
 
         // With a single episode, both ending buttons are hidden.
         if (mainStory.episodes.Count == 1)
