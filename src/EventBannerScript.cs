@@ -76,9 +76,9 @@ public class EventBannerScript : MonoBehaviour
         // Set parent
         clone.transform.SetParent(parentTransform, false);
 
-        var button = clone.GetComponent<EventBannerScript>();
+        var eventBannerScript = clone.GetComponent<EventBannerScript>();
 
-        button.SetParentTransform(parentTransform);
-        button.SetOnClickEvent(onClickAction);
+        eventBannerScript.SetParentTransform(parentTransform);
+        eventBannerScript.SetOnClickEvent(onClickAction);
     }
 }

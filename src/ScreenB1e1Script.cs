@@ -169,28 +169,27 @@ public class ScreenB1e1Script : MonoBehaviour{
 		sideStoryButton.gameObject.SetActive (message.isShowSideStoryButton);
 		DisplayContentText ();
 		DisplayTitleText ();
-		string lenghtOfLink = String.Empty;
+		string underLine = String.Empty;
 		bool isNumber = false;
 		// Builds underscores to match the link text's width: one per digit, two per other
 		// character. Without digits the trailing underscore is cut, so "ab" gives "___".
 		for (int i = 0; i < message.linkText.Length; i++) {
-			int a = 0;
-			bool result = int.TryParse (message.linkText [i] + "", out a);
-			if (result == true) {
-				lenghtOfLink += "_";
+			int digit = 0;
+			if (int.TryParse (message.linkText [i] + "", out digit)) {
+				underLine += "_";
 				isNumber = true;
 			} else {
-				lenghtOfLink += "__";
+				underLine += "__";
 			}
 		}
 		if (isNumber == true) {
-			lenghtOfLink += "_";
+			underLine += "_";
 		} else {
-			lenghtOfLink += "x";
-			lenghtOfLink = lenghtOfLink.Replace ("_x", String.Empty);
-			lenghtOfLink = lenghtOfLink.Replace ("x", String.Empty);
+			underLine += "x";
+			underLine = underLine.Replace ("_x", String.Empty);
+			underLine = underLine.Replace ("x", String.Empty);
 		}
-		linkTextUnderLine.text = lenghtOfLink;
+		linkTextUnderLine.text = underLine;
 		RenderCheckBox ();
 		if (!string.IsNullOrEmpty (message.imageUrl)) {
 			string endpoint = Constants.HOST + message.imageUrl;

@@ -22,8 +22,8 @@ public class ScreenC2C3Script : ScreenBaseScript
 
     string jsonStringC2C3 = "{\"episodes\":[{\"_id\": 1, \"stories\": [{\"_id\": 1}, {\"_id\": 2}, {\"_id\": 3}, {\"_id\": 4}, {\"_id\": 5}, {\"_id\": 6}, {\"_id\": 7}, {\"_id\": 8}, {\"_id\": 9}, {\"_id\": 10}, {\"_id\": 11}, {\"_id\": 12}, {\"_id\": 13}, {\"_id\": 14}, {\"_id\": 15}, {\"_id\": 16}, {\"_id\": 17}, {\"_id\": 18}, {\"_id\": 19}]}, {\"__id\": 2, \"stories\": [{\"_id\": 1}, {\"_id\": 2}, {\"_id\": 3}, {\"_id\": 4}, {\"_id\": 5}, {\"_id\": 6}, {\"_id\": 7}, {\"_id\": 8}, {\"_id\": 9}, {\"_id\": 10}, {\"_id\": 11}, {\"_id\": 12}, {\"_id\": 13}, {\"_id\": 14}, {\"_id\": 15}, {\"_id\": 16}, {\"_id\": 17}, {\"_id\": 18}, {\"_id\": 19}]}, {\"__id\": 3, \"stories\": [{\"_id\": 1}, {\"_id\": 2}, {\"_id\": 3}, {\"_id\": 4}, {\"_id\": 5}, {\"_id\": 6}, {\"_id\": 7}, {\"_id\": 8}, {\"_id\": 9}, {\"_id\": 10}, {\"_id\": 11}, {\"_id\": 12}, {\"_id\": 13}, {\"_id\": 14}, {\"_id\": 15}, {\"_id\": 16}, {\"_id\": 17}, {\"_id\": 18}, {\"_id\": 19}]}, {\"_id\": 4, \"stories\": [{\"_id\": 1}, {\"_id\": 2}, {\"_id\": 3}, {\"_id\": 4}, {\"_id\": 5}, {\"_id\": 6}, {\"_id\": 7}, {\"_id\": 8}, {\"_id\": 9}, {\"_id\": 10}, {\"_id\": 11}, {\"_id\": 12}, {\"_id\": 13}, {\"_id\": 14}, {\"_id\": 15}, {\"_id\": 16}, {\"_id\": 17}, {\"_id\": 18}, {\"_id\": 19}]}, {\"_id\": 5, \"stories\": [{\"_id\": 1}, {\"_id\": 2}, {\"_id\": 3}, {\"_id\": 4}, {\"_id\": 5}, {\"_id\": 6}, {\"_id\": 7}, {\"_id\": 8}, {\"_id\": 9}, {\"_id\": 10}, {\"_id\": 11}, {\"_id\": 12}, {\"_id\": 13}, {\"_id\": 14}, {\"_id\": 15}, {\"_id\": 16}, {\"_id\": 17}, {\"_id\": 18}, {\"_id\": 19}]}]}";
     List<string> imagesC2C3 = new List<string>();
-    protected int STORIES_TAP = 1; // Value Should match with index in Children of Tabs component
-    protected int CG_IMAGES_TAP = 2; // Value Should match with index in Children of Tabs component
+    protected int STORIES_TAB = 1; // Value Should match with index in Children of Tabs component
+    protected int CG_IMAGES_TAB = 2; // Value Should match with index in Children of Tabs component
     /// <summary>
     /// GetCGImagesByLine pads the grid with lock thumbnails up to this count. For example, 2
     /// unlocked images get 4 lock thumbnails. With 6 or more there is no padding and nothing is
@@ -48,18 +48,18 @@ public class ScreenC2C3Script : ScreenBaseScript
 
 	private void GetCGImages()
 	{
-		int endingId = UserData.instance.currentEpisodeId;
-		int lineId = UserData.instance.currentStoryId;
+		int episodeId = UserData.instance.currentEpisodeId;
+		int storyId = UserData.instance.currentStoryId;
 
         if (UserData.instance.isReadingMainStoryAgain) 
 		{
-			endingId = Constants.MAX_EPISODE;
-			lineId = Constants.MAX_STORY_IN_EPISODE;
+			episodeId = Constants.MAX_EPISODE;
+			storyId = Constants.MAX_STORY_IN_EPISODE;
 		}		
 
 		GameControllerScript.instance.ShowLoadingScreen();
 
-		MainStory.instance.GetCGImages(GameControllerScript.instance, endingId, lineId, (HttpError httpError, List<string> CGImages) => 
+		MainStory.instance.GetCGImages(GameControllerScript.instance, episodeId, storyId, (HttpError httpError, List<string> CGImages) => 
 		{			
 			if (httpError != null)
 			{
@@ -91,18 +91,18 @@ public class ScreenC2C3Script : ScreenBaseScript
     {
         imageTab.GetComponent<ImageTabContentScript>().ClearViews();
 
-        int endingId = UserData.instance.lastReadedMainStoryLineId;
-		int lowNormalEndingLineId = UserData.instance.lastReadedNormalEndingLineId;
-		int lowSpecialEndingLineId = UserData.instance.lastReadedSpecialEndingLineId;
+        int mainStoryLineId = UserData.instance.lastReadedMainStoryLineId;
+		int normalEndingLineId = UserData.instance.lastReadedNormalEndingLineId;
+		int specialEndingLineId = UserData.instance.lastReadedSpecialEndingLineId;
 
         if (UserData.instance.isReadingMainStoryAgain)
         {
-            endingId = -1;
+            mainStoryLineId = -1;
         }
 
         GameControllerScript.instance.ShowLoadingScreen();
 
-        MainStory.instance.GetCGImagesByLine(GameControllerScript.instance, endingId, lowNormalEndingLineId, lowSpecialEndingLineId, (HttpError httpError, List<string> CGImages) =>
+        MainStory.instance.GetCGImagesByLine(GameControllerScript.instance, mainStoryLineId, normalEndingLineId, specialEndingLineId, (HttpError httpError, List<string> CGImages) =>
         {
             if (httpError != null)
             {
@@ -149,7 +149,7 @@ public class ScreenC2C3Script : ScreenBaseScript
 	{
 		base.Show();
 		gameObject.SetActive(true);
-		ActiveTabs(STORIES_TAP);
+		ActiveTabs(STORIES_TAB);
 
 		if (mainStory == null) 
 		{
@@ -186,7 +186,7 @@ public class ScreenC2C3Script : ScreenBaseScript
 
 	private void ResetViews()
 	{
-		ActiveTabs(STORIES_TAP);
+		ActiveTabs(STORIES_TAB);
 		storyTab.GetComponent<StoryTabContentScript>().RenderViews(mainStory);
 	}
 
@@ -223,7 +223,7 @@ public class ScreenC2C3Script : ScreenBaseScript
 	public void OnStoryTabClicked()
 	{
         PlaySoundEffect(SoundResource.GetSeButtun02());
-		ActiveTabs(STORIES_TAP);
+		ActiveTabs(STORIES_TAB);
 	}
 
 	public virtual void OnCGImagesTabClicked()
@@ -233,7 +233,7 @@ public class ScreenC2C3Script : ScreenBaseScript
         // The tab is shown at once and the images arrive later. There is no caching, so every
         // click issues a new request.
         ShouldGetCGImages();
-		ActiveTabs(CG_IMAGES_TAP);
+		ActiveTabs(CG_IMAGES_TAB);
 	}
 
 	/// <summary>
@@ -241,14 +241,14 @@ public class ScreenC2C3Script : ScreenBaseScript
 	/// </summary>
 	protected void ActiveTabs(int index)
 	{
-		if (index == STORIES_TAP)
+		if (index == STORIES_TAB)
 		{
             storyButtonTab.image.sprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/story_tab_on");
             imageButtonTab.image.sprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/CG_tab_off");
 			SetActiveImageTab(false);
 			SetActiveStoryTab(true);
 		}
-		else if (index == CG_IMAGES_TAP)
+		else if (index == CG_IMAGES_TAB)
 		{
             storyButtonTab.image.sprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/story_tab_off");
             imageButtonTab.image.sprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/CG_tab_on");

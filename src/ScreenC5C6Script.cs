@@ -55,7 +55,7 @@ public class ScreenC5C6Script : ScreenC2C3Script
 
 	private void ResetViews()
 	{
-		ActiveTabs(STORIES_TAP);
+		ActiveTabs(STORIES_TAB);
 		mainStoryWithOneStory = JsonHelper.ToObject<MainStory>(jsonStringC5C6);
 		mainStoryWithOneStory.episodes[0].stories[0].sideStoryId = sideStory._id;
 
@@ -70,12 +70,12 @@ public class ScreenC5C6Script : ScreenC2C3Script
 		if (String.IsNullOrEmpty(sideStory.cgImageUrl))
 		{
 			imageTab.GetComponent<ImageTabContentScript>().RenderViews(new List<string>());
-			ActiveTabs(CG_IMAGES_TAP);
+			ActiveTabs(CG_IMAGES_TAB);
 		}
 		else 
 		{
             GetCGImagesByLine();
-			ActiveTabs(CG_IMAGES_TAP);
+			ActiveTabs(CG_IMAGES_TAB);
 		}
 	}
 
@@ -122,12 +122,12 @@ public class ScreenC5C6Script : ScreenC2C3Script
     {
         imageTab.GetComponent<ImageTabContentScript>().ClearViews();
 
-        int normalEndingLineId = UserData.instance.GetLastReadedSideStoryLineId(sideStory._id);
+        int lastReadedLineId = UserData.instance.GetLastReadedSideStoryLineId(sideStory._id);
         
         GameControllerScript.instance.ShowLoadingScreen();
 
         // Unlocked images are requested up to the last line read in this side story.
-        SideStory.instance.GetCGImagesByLine(GameControllerScript.instance, sideStory._id, normalEndingLineId, (HttpError httpError, List<string> CGImages) =>
+        SideStory.instance.GetCGImagesByLine(GameControllerScript.instance, sideStory._id, lastReadedLineId, (HttpError httpError, List<string> CGImages) =>
         {
             imagesC5C6.Clear();
             if (httpError != null)

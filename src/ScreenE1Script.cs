@@ -27,19 +27,19 @@ public class ScreenE1Script : ScreenBaseScript
 
     public void RefreshPurchasedSideStories()
     {
-        Button[] allBtnInstation = content.transform.GetComponentsInChildren<Button>();
-        for (var i = 0; i < allBtnInstation.Length; i++)
+        Button[] bannerButtons = content.transform.GetComponentsInChildren<Button>();
+        for (var i = 0; i < bannerButtons.Length; i++)
         {
-            var go = allBtnInstation[i];
-            var scr = go.GetComponent<SideStoryBannerScript>();
-            var sideStory = scr.sideStory;
+            var bannerButton = bannerButtons[i];
+            var bannerScript = bannerButton.GetComponent<SideStoryBannerScript>();
+            var sideStory = bannerScript.sideStory;
             if (UserData.instance.IsPurchasedSideStory(sideStory._id))
             {
-                scr.SetBought(true);
+                bannerScript.SetBought(true);
             }
             else
             {
-                scr.SetBought(false);
+                bannerScript.SetBought(false);
             }
         }
     }
@@ -48,11 +48,11 @@ public class ScreenE1Script : ScreenBaseScript
     {
         GameControllerScript.instance.ShowLoadingScreen();
 
-    Button[] allBtnInstation = content.transform.GetComponentsInChildren<Button>();
-    for (var i = 0; i < allBtnInstation.Length; i++)
+    Button[] bannerButtons = content.transform.GetComponentsInChildren<Button>();
+    for (var i = 0; i < bannerButtons.Length; i++)
     {
-      var go = allBtnInstation[i];
-      Destroy(go.gameObject);
+      var bannerButton = bannerButtons[i];
+      Destroy(bannerButton.gameObject);
     }
 
     SideStory.instance.List(this, (httpError, allSideStories) =>
@@ -88,15 +88,15 @@ public class ScreenE1Script : ScreenBaseScript
             {
 
               bannerImage.sprite = sprite;
-                                var SideStoryBannerScriptObj = bannerInstantiate.GetComponent<SideStoryBannerScript>();
+                                var bannerScript = bannerInstantiate.GetComponent<SideStoryBannerScript>();
                                 Debug.Log("sideStory._id : " + sideStory._id);
                                 if (UserData.instance.IsPurchasedSideStory(sideStory._id))
                                 {
-                                    SideStoryBannerScriptObj.SetBought(true);
+                                    bannerScript.SetBought(true);
                                 }
                                 else
                                 {
-                                    SideStoryBannerScriptObj.SetBought(false);
+                                    bannerScript.SetBought(false);
                                 }
               loadedCount++;
               if (loadedCount == allSideStories.Count)
