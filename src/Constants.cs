@@ -22,8 +22,8 @@ public class Constants
   public static int MIN_LENGTH_ID = 6;
   public static int MAX_LENGTH_ID = 10;
 
-  public static float HEART_1_PER_3 = (float)1 / (float)3;
-  public static float HEART_2_PER_3 = (float)2 / (float)3;
+  public static float HEART_1_PER_3 = (float)1 / 3;
+  public static float HEART_2_PER_3 = (float)2 / 3;
 
   public static int MAX_HEART = 5;
   public static int MAX_WATCH_VIDEO_PER_DAY = 15;

@@ -82,7 +82,7 @@ public class EventsScrollViewScript : MonoBehaviour
 
     private void CreateEventBannerView(EventBanner eventBanner) {
         GameObject buttonPrefab = Resources.Load("Prefabs/B1/EventBannerButton") as GameObject;
-        GameObject eventButton = Instantiate(buttonPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject eventButton = Instantiate(buttonPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         Image panelImage = eventButton.GetComponent<Image>();
         panelImage.sprite = null;
         // With no image URL the banner keeps a null sprite; otherwise the sprite is filled in when
@@ -111,7 +111,7 @@ public class EventsScrollViewScript : MonoBehaviour
     /// </summary>
     private void CreateOneEventBannerView(EventBanner eventBanner) {
         GameObject buttonPrefab = Resources.Load("Prefabs/B1/EventBannerButton") as GameObject;
-        GameObject eventButton = Instantiate(buttonPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject eventButton = Instantiate(buttonPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         Image panelImage = eventButton.GetComponent<Image>();
         panelImage.sprite = null;
 

@@ -158,7 +158,7 @@ public class ImageTabContentScript : MonoBehaviour
 
     void RenderHorizoltalImagesContainer(int index) {
         GameObject horizoltalContainerPrefab = Resources.Load("Prefabs/C2C3/ImageTab/ImageHorizoltalContainerRaw") as GameObject;
-        GameObject horizoltalContainerObject = Instantiate(horizoltalContainerPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject horizoltalContainerObject = Instantiate(horizoltalContainerPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         horizoltalContainerObject.transform.SetParent(verticalLayoutGroup.transform, false);
         imageHorizoltalContainers.Add(horizoltalContainerObject);
 
@@ -194,7 +194,7 @@ public class ImageTabContentScript : MonoBehaviour
 
 
         } else {
-            Color tempColor = (Color)button.image.color;
+            Color tempColor = button.image.color;
             tempColor.a = 0f;
             button.image.color = tempColor;
         }
@@ -286,7 +286,7 @@ public class ImageTabContentScript : MonoBehaviour
 
     void RenderHorizoltalContainer(int indexLeft, int indexRight) {
         GameObject horizoltalContainerPrefab = Resources.Load("Prefabs/C2C3/ImageTab/ImageHorizoltalContainer") as GameObject;
-        GameObject horizoltalContainerObject = Instantiate(horizoltalContainerPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject horizoltalContainerObject = Instantiate(horizoltalContainerPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         horizoltalContainerObject.transform.SetParent(verticalLayoutGroup.transform, false);
         Button buttonLeft = horizoltalContainerObject.GetComponent<ImageHorizoltalContainerScript>().buttonLeft;
         Button buttonRight = horizoltalContainerObject.GetComponent<ImageHorizoltalContainerScript>().buttonRight;
@@ -299,7 +299,7 @@ public class ImageTabContentScript : MonoBehaviour
                 GameControllerScript.instance.GoToScreenFullScreenImage("");
             });
         } else {
-            Color tempColor = (Color)buttonRight.image.color;
+            Color tempColor = buttonRight.image.color;
             tempColor.a = 0f;
             buttonRight.image.color = tempColor;
         }
@@ -310,7 +310,7 @@ public class ImageTabContentScript : MonoBehaviour
                 GameControllerScript.instance.GoToScreenFullScreenImage("");
             });
         } else {
-            Color tempColor = (Color)buttonLeft.image.color;
+            Color tempColor = buttonLeft.image.color;
             tempColor.a = 0f;
             buttonLeft.image.color = tempColor;
         }

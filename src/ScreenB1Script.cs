@@ -73,7 +73,7 @@ public class ScreenB1Script : ScreenBaseScript
     /// </summary>
     private void RenderBackgroundImage()
     {
-        backgroundImageAspectRatioFitter.aspectRatio = (float)backgroundImage.sprite.rect.width / (float)backgroundImage.sprite.rect.height;
+        backgroundImageAspectRatioFitter.aspectRatio = backgroundImage.sprite.rect.width / backgroundImage.sprite.rect.height;
         if (Utils.Is0403ScreenRatio())
         {
             backgroundImageAspectRatioFitter.aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;

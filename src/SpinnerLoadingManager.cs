@@ -14,7 +14,7 @@ public class SpinnerLoadingManager
     public GameObject Show(MonoBehaviour context, GameObject parent)
     {
         GameObject prefab = Resources.Load<GameObject>(PREFAB_PATH);
-        GameObject spinner = Object.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject spinner = Object.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
         spinner.transform.SetParent(parent.transform, false);
         spinner.SetActive(true);
         return spinner;

@@ -15,7 +15,7 @@ namespace MyUtils
         /// </summary>
         public static float ScreenRatio()
         {
-            return (float)Screen.width / (float)Screen.height;
+            return (float)Screen.width / Screen.height;
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace MyUtils
             fitter.aspectMode = aspectMode;
             if (rawImage.texture != null)
             {
-                fitter.aspectRatio = (float)rawImage.texture.width / (float)rawImage.texture.height;
+                fitter.aspectRatio = (float)rawImage.texture.width / rawImage.texture.height;
             }
         }
 
