@@ -155,30 +155,10 @@ public class CharactersScrollViewScript : MonoBehaviour, IEndDragHandler
 
     void SetImageWidth()
     {
-        var cnvTransform = GameControllerScript.instance.screenB1.GetComponent<RectTransform>();
-        float screenWidth = cnvTransform.rect.width; //Unit
-
-        int resolutionScreenWidth = GetScreenWidth();
-
-        if (Is1608ScreenRatio())
-        {
-            float imageWidth = resolutionScreenWidth > screenWidth ? resolutionScreenWidth : screenWidth;
-
-            foreach (Image image in this.images)
-            {
-            }
-
-            foreach (RawImage image in this.rawImages)
-            {
-            }
-        }
-
         // On a 4:3 screen each image is sized to the screen width divided by the canvas scale, so
         // one image fills one page.
         if (Is0403ScreenRatio())
         {
-            float imageWidth = resolutionScreenWidth > screenWidth ? resolutionScreenWidth : screenWidth;
-
             float scale = GetScale(Constants.REFERENCE_SCREEN, Constants.SCALER);
 
             foreach (RawImage image in rawImages)
@@ -334,8 +314,6 @@ public class CharactersScrollViewScript : MonoBehaviour, IEndDragHandler
         // FIX screen 0403 padding cut
         if (Is0403ScreenRatio())
         {
-            var rectTransform = charactersScrollContent.GetComponent<RectTransform>();
-
             var horizontalLayoutGroup = charactersScrollContent.GetComponent<HorizontalLayoutGroup>();
 
             // The extra top padding applies only to 4:3 screens.

@@ -67,8 +67,7 @@ public class EventsScrollViewScript : MonoBehaviour
 
             for (int i = 0; i < events.Count; i++)
             {
-                int index = i;
-                CreateEventBannerView(events[index]);
+                CreateEventBannerView(events[i]);
             }
         } else if (events.Count == 1) {
             CreateOneEventBannerView(events[0]);

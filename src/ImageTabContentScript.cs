@@ -136,8 +136,7 @@ public class ImageTabContentScript : MonoBehaviour
             else
             {
                 Debug.Log("CheckStillImageIsUpdatedOnServer Success : " + jsonData);
-                Dictionary<string, FileMetaData> filesMetaData = new Dictionary<string, FileMetaData>();
-                filesMetaData = JsonHelper.ToObject<Dictionary<string, FileMetaData>>(jsonData);
+                Dictionary<string, FileMetaData> filesMetaData = JsonHelper.ToObject<Dictionary<string, FileMetaData>>(jsonData);
                 callback(filesMetaData);
             }
         }));
@@ -151,8 +150,7 @@ public class ImageTabContentScript : MonoBehaviour
         ClearViews();
         for (int i = 0; i < images.Count; i = i + 2)
         {
-            int index = i;
-            RenderHorizoltalImagesContainer(index);
+            RenderHorizoltalImagesContainer(i);
         }
     }
 
@@ -162,8 +160,6 @@ public class ImageTabContentScript : MonoBehaviour
         horizoltalContainerObject.transform.SetParent(verticalLayoutGroup.transform, false);
         imageHorizoltalContainers.Add(horizoltalContainerObject);
 
-        Button buttonLeft = horizoltalContainerObject.GetComponent<ImageHorizoltalContainerScript>().buttonLeft;
-        Button buttonRight = horizoltalContainerObject.GetComponent<ImageHorizoltalContainerScript>().buttonRight;
         RawImage rawImageLeft = horizoltalContainerObject.GetComponent<ImageHorizoltalContainerScript>().rawImageLeft;
         RawImage rawImageRight = horizoltalContainerObject.GetComponent<ImageHorizoltalContainerScript>().rawImageRight;
 
@@ -279,8 +275,7 @@ public class ImageTabContentScript : MonoBehaviour
 
         for (int i = 0; i < imageNumber; i = i + 2)
         {
-            int index = i;
-            RenderHorizoltalContainer(index, index + 1);
+            RenderHorizoltalContainer(i, i + 1);
         }
     }
 

@@ -569,8 +569,7 @@ public class ScreenB1Script : ScreenBaseScript
             var story = GameState.instance.mainStory.episodes[episodeId - 1].stories[storyId - 1];
             if (story != null)
             {
-                var requiredHeart = GetRequiredHeart(story);
-                return requiredHeart;
+                return GetRequiredHeart(story);
             }
         }
         return MIN_HEART_REQUIRED;

@@ -67,7 +67,6 @@ public class StoryContainerScrollViewScript : MonoBehaviour
         {
             for (int i = 0; i < stories.Count; i += numberStoriesInRow)
             {
-                int index = i;
                 RenderRow(stories.GetRange(i, numberStoriesInRow));
                 yield return null;
             }
@@ -80,7 +79,6 @@ public class StoryContainerScrollViewScript : MonoBehaviour
 
             for (int i = 0; i < evenNumber; i += numberStoriesInRow)
             {
-                int index = i;
                 RenderRow(stories.GetRange(i, numberStoriesInRow));
                 yield return null;
             }
@@ -112,7 +110,6 @@ public class StoryContainerScrollViewScript : MonoBehaviour
     {
         HorizontalLayoutGroup horizontalLayoutGroup = row.GetComponent<HorizontalLayoutGroup>();
 
-        Sprite storyUnlockSprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/icon_story_a");
         Sprite storyVoiceSprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/icon_story_c");
         Sprite storyCgVoiceSprite = Resources.Load<Sprite>("Sprites/Game/C-1.2.3.4.5.6/C-2/icon_story_d");
 

@@ -130,7 +130,6 @@ public class StoryTabContentScript : MonoBehaviour
 
         for (int i=0; i< mainStory.episodes.Count; i++)
         {
-            int index = i;
             RenderStory(i);
         }
 
@@ -187,7 +186,6 @@ public class StoryTabContentScript : MonoBehaviour
 
     private void RenderEpisodeButton(int index)
     {
-        Episode episode = mainStory.episodes[index];
         GameObject prefab = Resources.Load("Prefabs/C2C3/StoryTab/EpisodeButton") as GameObject;
         GameObject episodeButtonInstant = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
         episodeButtonInstant.GetComponent<EpisodeButtonScript>().SetText("EPISODE " + (index + 1));
