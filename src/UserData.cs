@@ -33,7 +33,7 @@ public class UserData
     public int heartLeft = 0;
 
     public string resetHeartDate = string.Empty;
-    public int heart = 5;
+    public int heart = Constants.MAX_HEART;
     public int screenB1BackgroundIndex = 1;
 
     public int currentEpisodeId = 1;
